@@ -718,7 +718,7 @@ namespace Logic.Common
                     m_wmListenerEvent = Calls.CreateEvent(IntPtr.Zero, false, false, null);
 
                     Calls.RegOpenKey(new IntPtr((int)REGHandles.HKEY_CURRENT_USER), REG_KEY_WM, out m_wmListenerKey);
-                    Calls.RegNotifyChangeKeyValue(m_wmListenerKey, true, (UInt32)RegNotify.Change_Last_Set, m_wmListenerEvent, true);
+                    Calls.RegNotifyChangeKeyValue(m_wmListenerKey, true, (int)(UInt32)RegNotify.Change_Last_Set, m_wmListenerEvent, true);
 
                     // Waits without a timeout, so only a registry write under the key or
                     // Thread.Abort ends the wait.
@@ -762,7 +762,7 @@ namespace Logic.Common
                 {
                     m_smsListenerEvent = Calls.CreateEvent(IntPtr.Zero, false, false, null);
                     Calls.RegOpenKey(new IntPtr((int)REGHandles.HKEY_CURRENT_USER), REG_KEY_SMS, out m_smsListenerKey);
-                    Calls.RegNotifyChangeKeyValue(m_smsListenerKey, true, (UInt32)RegNotify.Change_Last_Set, m_smsListenerEvent, true);
+                    Calls.RegNotifyChangeKeyValue(m_smsListenerKey, true, (int)(UInt32)RegNotify.Change_Last_Set, m_smsListenerEvent, true);
 
                     Calls.WaitForSingleObject(m_smsListenerEvent, -1);
 

@@ -11,7 +11,6 @@ using Logic.Interactions;
 using Logic.Common;
 using Logic.Configuration;
 using Logic.Lang;
-using Logic.Calls;
 using Logic.Customization;
 using Logic.Sms.Coding;
 using Logic.State;

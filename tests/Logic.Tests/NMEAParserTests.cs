@@ -1,0 +1,68 @@
+using Logic.GPS;
+using Xunit;
+
+namespace Logic.Tests
+{
+    /// <summary>
+    /// GPS job "show the position": NMEA sentences from the receiver become the display texts.
+    /// </summary>
+    public class NMEAParserTests
+    {
+        [Fact]
+        public void RmcSentenceGivesPositionCourseAndTime()
+        {
+            NMEAParser parser = new NMEAParser();
+            NMEAParser.GPRMC? received = null;
+            parser.GPRMCMessageRecieved += m => received = m;
+
+            parser.Parse("$GPRMC,123519,A,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W*6A");
+
+            Assert.True(received.HasValue);
+            Assert.Equal("N 48° 07.038'", received.Value.latitudeOfFix);
+            Assert.Equal("E 011° 31.000'", received.Value.longitudeOfFix);
+            Assert.Equal("123519", received.Value.utcTimeOfFIX);
+            Assert.Equal("230394", received.Value.utcDateOfFix);
+            Assert.Equal("084.4°", received.Value.courseInDegrees);
+        }
+
+        [Fact]
+        public void GgaSentenceGivesSatellitesAndPosition()
+        {
+            NMEAParser parser = new NMEAParser();
+            NMEAParser.GPGGA? received = null;
+            parser.GPGGAMessageRecieved += m => received = m;
+
+            parser.Parse("$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47");
+
+            Assert.True(received.HasValue);
+            Assert.Equal("8", received.Value.numberOfSatellitesUsed);
+            Assert.Equal("N 48° 07.038'", received.Value.latitude);
+            Assert.Equal("E 011° 31.000'", received.Value.longitude);
+        }
+
+        [Fact]
+        public void GsaSentenceGivesHorizontalDilution()
+        {
+            NMEAParser parser = new NMEAParser();
+            NMEAParser.GPGSA? received = null;
+            parser.GPGSAMessageRecieved += m => received = m;
+
+            parser.Parse("$GPGSA,A,3,04,05,,09,12,,,24,,,,,2.5,1.3,2.1*39");
+
+            Assert.True(received.HasValue);
+            Assert.True(received.Value.horizontalDilution == "13 m" || received.Value.horizontalDilution.EndsWith(" ft"));
+        }
+
+        [Fact]
+        public void SentenceWithEmptyRequiredFieldIsDropped()
+        {
+            NMEAParser parser = new NMEAParser();
+            bool raised = false;
+            parser.GPRMCMessageRecieved += m => raised = true;
+
+            parser.Parse("$GPRMC,123519,V,,,,,,,230394,,*6A");
+
+            Assert.False(raised);
+        }
+    }
+}
