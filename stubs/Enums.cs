@@ -324,13 +324,17 @@ namespace Calvalin.SOLDAFEN
         OutboxFailed = SOLDAFEN_SMS_STATUS_DRAFT
     }
 
+    /// <summary>
+    /// Validity period of an SMS in seconds, the value the SMS configuration file stores (one week
+    /// is 604800); 0 means not set. The network maximum is 63 weeks.
+    /// </summary>
     public enum SMSValidityPeriod
     {
-        One_hour = 0,
-        Twelve_hours = 1,
-        One_day = 2,
-        One_week = 3,
-        PerNetworkMaximumTime = 4
+        One_hour = 3600,
+        Twelve_hours = 43200,
+        One_day = 86400,
+        One_week = 604800,
+        PerNetworkMaximumTime = 38102400
     }
 
     /// <summary>

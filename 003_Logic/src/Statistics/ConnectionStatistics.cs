@@ -5,6 +5,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Logic.Objects;
 using Calvalin.SOLDAFEN.Debug;
+using Calvalin.SOLDAFEN.Win7Client.RegistryManagement;
 using Logic.Lang;
 using Logic.Common;
 namespace Logic.Statistics
@@ -426,7 +427,7 @@ namespace Logic.Statistics
             // The path is built once and reused for every later refresh.
             if (cashedHistoryFilePath == null)
             {
-                cashedHistoryFilePath = RegistryHandler.GetWMCorePath() + Path.DirectorySeparatorChar + HISTORY_DAT_FILE_NAME;
+                cashedHistoryFilePath = RegistryManager.WMCorePath + HISTORY_DAT_FILE_NAME;
             }
 
             // Without the file the totals are left as they were and only the reset date is set to
