@@ -59,7 +59,7 @@ namespace GPSUtility
                     Process[] localByName = Process.GetProcessesByName("GPSUtility");
                     if (localByName.Length > 0)
                     {
-                        IntPtr MainWindowHandle = localByName[0].MainWindowHandle;
+                        IntPtr MainWindowHandle = Array.Find(localByName, p => p.Id != Process.GetCurrentProcess().Id).MainWindowHandle;
                         Logic.WinAPI.Calls.ShowWindow(MainWindowHandle, 1);
                         Logic.WinAPI.Calls.SetForegroundWindow(MainWindowHandle);
                     }

@@ -9,6 +9,7 @@ using System.Threading;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using Block = Calvalin.SOLDAFEN.Debug.Block;
 using System.Windows.Input;
 using System.Windows.Media;
 using System.Windows.Media.Animation;

@@ -2,6 +2,7 @@ using System;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Documents;
+using Block = Calvalin.SOLDAFEN.Debug.Block;
 using System.Windows.Input;
 using Calvalin.SOLDAFEN.Debug;
 using Logic;

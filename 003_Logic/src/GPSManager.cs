@@ -320,7 +320,6 @@ namespace Logic
         OnPropertyChanged("GpsSupport");
         OnPropertyChanged("IsGpsSupported");
         OnPropertyChanged("IsSuplSupported");
-        OnPropertyChanged("IsGpsFoundButUnsupported");
         OnPropertyChanged("IsLtoSupported");
         OnPropertyChanged("ChoseStandaloneOrAssisted");
         OnPropertyChanged("IsSingleShotSupported");
@@ -653,6 +652,7 @@ namespace Logic
       }
       set
       {
+        bool isModeEntered = value != m_gpsMode;
         m_gpsMode = value;
 
         SoldafenDbg.Logg(Severity.Debug, Block.GPSManager,
@@ -660,7 +660,7 @@ namespace Logic
           "GpsMode: {0}", m_gpsMode);
 
         // Entering SUPL mode discards any unsaved SUPL edits.
-        if (m_gpsMode == GPSMode.gpsModeAssistedSmartAlpha)
+        if (isModeEntered && m_gpsMode == GPSMode.gpsModeAssistedSmartAlpha)
         {
           CancelSuplEdit();
         }
@@ -1302,9 +1302,9 @@ namespace Logic
 
       // The state is re-read whether IsCommunicating is true or false.
       initState();
-      // initState may already have opened the stream. Forcing the flag false makes
-      // StartListenToNMEAStream below call Open again instead of skipping as already listening.
-      IsListeningToNMEAStream = false;
+      // initState may already have opened the stream. Closing it makes StartListenToNMEAStream
+      // below open the port again instead of skipping as already listening.
+      StopListenToNMEAStream();
 
       if (GpsStatus == GPSStatus.gpsStatusIdle ||
                 GpsStatus == GPSStatus.gpsStatusLocked)
@@ -1525,13 +1525,13 @@ namespace Logic
             MessageBoxIcon.GPS,
             400,
             180);
-          // Yes starts a fresh 5-minute countdown. No toggles the GPS, which is on here because
-          // the status is idle, so it is switched off.
+          // Yes starts a fresh 5-minute countdown. No toggles the GPS, so only if it is still on
+          // it is switched off.
           if (messageBoxResult == MessageBoxResult.Yes)
           {
             StartPositionFixTimer();
           }
-          else
+          else if (IsGpsStarted)
           {
             // Turn off the GPS
             EnableDisableGPS();

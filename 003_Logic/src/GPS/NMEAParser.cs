@@ -194,10 +194,6 @@ namespace Logic.GPS
 
         private string FormatAltitude(string altitude)
         {
-            // "0" becomes "", which makes double.Parse throw and drops the GGA sentence. "0.5"
-            // becomes ".5", which still parses.
-            altitude = altitude.TrimStart(new char[] { '0' });
-
             // NMEA always uses "." as the separator, whatever the current culture.
             NumberFormatInfo nfi = new NumberFormatInfo()
             {
@@ -285,8 +281,8 @@ namespace Logic.GPS
 
         private string FormatNumberOfSatellites(string numberOfSatelites)
         {
-            // "08" becomes "8", but "00" becomes "" rather than "0".
-            numberOfSatelites = numberOfSatelites.TrimStart(new char[] { '0' });
+            // "08" becomes "8" and "00" becomes "0".
+            numberOfSatelites = int.Parse(numberOfSatelites, CultureInfo.InvariantCulture).ToString(CultureInfo.InvariantCulture);
             return numberOfSatelites;
         }
 

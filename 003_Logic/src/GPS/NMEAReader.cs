@@ -274,6 +274,9 @@ namespace Logic.GPS
                     // false until Close runs.
                     return false;
                 }
+                // SerialPortEx.Open swallows a failure, so the port state tells whether it opened.
+                if (!m_SerialPort.IsOpen)
+                    return false;
 
                 // Sent only after a successful open, with a carriage return as terminator.
                 m_SerialPort.Write("AT*E2GPSNPD\r");
@@ -316,8 +319,8 @@ namespace Logic.GPS
             try
             {
                 String s = m_SerialPort.ReadExisting();
-                // Only the text just read is parsed. A sentence split across two reads, or several
-                // sentences in one read, reach Parse as one string.
+                // Only the text just read is parsed, one line at a time. A sentence split across
+                // two reads is not joined.
                 m_SerialPort.DiscardInBuffer();
                 // Newest data is kept first. The view log is cut to its first 500 characters, so
                 // the newest text stays. The complete log keeps growing.
@@ -328,7 +331,8 @@ namespace Logic.GPS
                 }
                 CompleateNMEALogg = s + CompleateNMEALogg;
 
-                m_nmeaParser.Parse(s);
+                foreach (string sentence in s.Split('\n'))
+                    m_nmeaParser.Parse(sentence);
             }
             catch (System.Exception ex)
             {

@@ -204,7 +204,7 @@ namespace Logic.Objects
                 // after a mode switch.
                 cashedIntervals = null;
                 OnPropertyChanged("Intervals");
-                OnPropertyChanged("GuiFixIntervalHasChanged");
+                OnPropertyChanged("HasGuiFixIntervalChanged");
                 OnPropertyChanged("SelectedGpsMode");
                 OnPropertyChanged("HasModeTabChanged");
                 OnPropertyChanged("AreModeTabSettingsDefault");
@@ -250,7 +250,7 @@ namespace Logic.Objects
                 OnPropertyChanged("IsSuplSelected");
                 cashedIntervals = null;
                 OnPropertyChanged("Intervals");
-                OnPropertyChanged("GuiFixIntervalHasChanged");
+                OnPropertyChanged("HasGuiFixIntervalChanged");
                 OnPropertyChanged("HasPopUpChanged");
                 OnPropertyChanged("HasModeTabChanged");
                 OnPropertyChanged("AreModeTabSettingsDefault");

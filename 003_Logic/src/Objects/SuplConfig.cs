@@ -49,7 +49,7 @@ namespace Logic.Objects
                     OnPropertyChanged("HasChanged");
                     // The owning GPS configuration is told too, so it can work out whether its
                     // popup holds unsaved edits.
-                    mConfig.FirePropertyChanged("HasPopupChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
@@ -63,7 +63,7 @@ namespace Logic.Objects
                 m_suplConfig.isAutomaticSuplConfigUsed = value;
                 OnPropertyChanged("IsAutoConfig");
                 OnPropertyChanged("HasChanged");
-                mConfig.FirePropertyChanged("HasPopupChanged");
+                mConfig.FirePropertyChanged("HasPopUpChanged");
             }
         }
         public string SLPAddress
@@ -71,15 +71,14 @@ namespace Logic.Objects
             get { return m_suplConfig.slpAddress; }
             set
             {
-                // The current value is compared rather than the new one, so a null slpAddress in
-                // the struct throws here; the string fields have to be non-null before anyone
-                // edits them.
-                if (!m_suplConfig.slpAddress.Equals(value))
+                // string.Equals also takes a null slpAddress, as in a struct never read from the
+                // device.
+                if (!string.Equals(m_suplConfig.slpAddress, value))
                 {
                     m_suplConfig.slpAddress = value;
                     OnPropertyChanged("SLPAddress");
                     OnPropertyChanged("HasChanged");
-                    mConfig.FirePropertyChanged("HasPopupChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
@@ -88,12 +87,12 @@ namespace Logic.Objects
             get { return m_suplConfig.userName; }
             set
             {
-                if (!m_suplConfig.userName.Equals(value))
+                if (!string.Equals(m_suplConfig.userName, value))
                 {
                     m_suplConfig.userName = value;
                     OnPropertyChanged("UserName");
                     OnPropertyChanged("HasChanged");
-                    mConfig.FirePropertyChanged("HasPopupChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
@@ -102,12 +101,12 @@ namespace Logic.Objects
             get { return m_suplConfig.password; }
             set
             {
-                if (!m_suplConfig.password.Equals(value))
+                if (!string.Equals(m_suplConfig.password, value))
                 {
                     m_suplConfig.password = value;
                     OnPropertyChanged("Password");
                     OnPropertyChanged("HasChanged");
-                    mConfig.FirePropertyChanged("HasPopupChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
@@ -116,12 +115,12 @@ namespace Logic.Objects
             get { return m_suplConfig.apn; }
             set
             {
-                if (!m_suplConfig.apn.Equals(value))
+                if (!string.Equals(m_suplConfig.apn, value))
                 {
                     m_suplConfig.apn = value;
                     OnPropertyChanged("APN");
                     OnPropertyChanged("HasChanged");
-                    mConfig.FirePropertyChanged("HasPopupChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
@@ -140,7 +139,7 @@ namespace Logic.Objects
                     updateAuthString();
                     OnPropertyChanged("AuthNone");
                     OnPropertyChanged("HasChanged");
-                    mConfig.FirePropertyChanged("HasPopupChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
@@ -155,7 +154,7 @@ namespace Logic.Objects
                     updateAuthString();
                     OnPropertyChanged("AuthPAP");
                     OnPropertyChanged("HasChanged");
-                    mConfig.FirePropertyChanged("HasPopupChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
@@ -170,7 +169,7 @@ namespace Logic.Objects
                     updateAuthString();
                     OnPropertyChanged("AuthCHAP");
                     OnPropertyChanged("HasChanged");
-                    mConfig.FirePropertyChanged("HasPopupChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
@@ -185,7 +184,7 @@ namespace Logic.Objects
                     updateAuthString();
                     OnPropertyChanged("AuthMsCHAP");
                     OnPropertyChanged("HasChanged");
-                    mConfig.FirePropertyChanged("HasPopupChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
@@ -200,7 +199,7 @@ namespace Logic.Objects
                     updateAuthString();
                     OnPropertyChanged("AuthMsCHAPv2");
                     OnPropertyChanged("HasChanged");
-                    mConfig.FirePropertyChanged("HasPopupChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
@@ -214,7 +213,7 @@ namespace Logic.Objects
                     m_isSlpAddressAutoConfig = value;
                     OnPropertyChanged("IsSlpAddressAutoConfig");
                     OnPropertyChanged("HasChanged");
-                    mConfig.FirePropertyChanged("HasPopupChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
@@ -235,10 +234,10 @@ namespace Logic.Objects
                 // cast fails; a property added later needs its own line.
                 if ((bool)originalValues["EnableSupl"] != this.EnableSupl) return true;
                 if ((bool)originalValues["AllowNetworkInitiatedSupl"] != this.AllowNetworkInitiatedSupl) return true;
-                if (!((string)originalValues["SLPAddress"]).Equals(this.SLPAddress)) return true;
-                if (!((string)originalValues["UserName"]).Equals(this.UserName)) return true;
-                if (!((string)originalValues["Password"]).Equals(this.Password)) return true;
-                if (!((string)originalValues["APN"]).Equals(this.APN)) return true;
+                if (!string.Equals((string)originalValues["SLPAddress"], this.SLPAddress)) return true;
+                if (!string.Equals((string)originalValues["UserName"], this.UserName)) return true;
+                if (!string.Equals((string)originalValues["Password"], this.Password)) return true;
+                if (!string.Equals((string)originalValues["APN"], this.APN)) return true;
                 if ((bool)originalValues["IsAutoConfig"] != this.IsAutoConfig) return true;
                 if ((bool)originalValues["AuthNone"] != this.AuthNone) return true;
                 if ((bool)originalValues["AuthPAP"] != this.AuthPAP) return true;
