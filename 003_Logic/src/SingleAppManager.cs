@@ -36,7 +36,7 @@ namespace Logic
         #region Windows
         /// <summary>
         /// These values match the raw integers Execute assigns to SelectedWindow. 0 is the
-        /// connection screen, 1 the SMS screen and 3 settings. No screen uses 2.
+        /// connection screen, 1 the SMS screen, 2 the GPS screen and 3 settings.
         /// </summary>
         public enum SelectedWindows { WirelessManager, SMSUtility, Settings = 3 }
         #endregion
@@ -489,8 +489,8 @@ namespace Logic
                     SelectedWindow = 1;
                     break;
                 case "ShowGPS":
-                    // This only shows the window and leaves the current screen selected.
                     ShowWindow = true;
+                    SelectedWindow = 2;
                     break;
                 case "ShowPhoneBook":
                     ShowWindow = true;

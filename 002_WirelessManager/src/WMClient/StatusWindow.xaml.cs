@@ -6,6 +6,7 @@ using System.Windows.Documents;
 using System.Windows.Media.Animation;
 using Calvalin.SOLDAFEN.Debug;
 using Logic;
+using Block = Calvalin.SOLDAFEN.Debug.Block;
 
 namespace WMClient
 {
@@ -59,7 +60,7 @@ namespace WMClient
             {
                 // Relies on enum order: every state at or above Connected shows the connected
                 // panel, and every lower state shows the SIM-not-ready panel.
-                if (m_wmManager.ModuleState >= Enums.ModuleState.Connected)
+                if (m_wmManager.ModuleState >= Logic.Enums.ModuleState.Connected)
                 {
                     SimNotReadyStackPanel.Visibility = System.Windows.Visibility.Collapsed;
                     ConnectedStackPanel.Visibility = System.Windows.Visibility.Visible;

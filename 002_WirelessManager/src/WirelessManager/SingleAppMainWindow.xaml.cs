@@ -58,6 +58,8 @@ namespace WirelessManager
             this.DataContext = m_saManager;
             WMWindowControl.Content = new WmMainUserControl((WMInterface)m_saManager.WMManager);
             SMSControl.Content = new SMSUtility.SmsMainUserControl(m_saManager.SMSManager);
+            // Without a manager the GPS control creates its own GPSManager when it is loaded.
+            GPSControl.Content = new GPSUtility.GpsMainUserControl(null);
             SettingsControl.Content = new WirelessManager.UserControls.SingleAppSettingsControl(m_saManager);
             this.MouseLeftButtonDown += OnMouseDown;
  
