@@ -216,30 +216,37 @@ namespace Logic
         }
 
         /// <summary>
-        /// Core calls below need InitializeComponent to have run, because m_wmCore is set there.
+        /// The core and the connection configuration exist only once InitializeComponent has run;
+        /// before that only the listeners are told.
         /// </summary>
         public void Dispose()
         {
-            Connection.Dispose();
             if (!m_isDisposed)
             {
                 SimToolkit.Dispose();
                 SystemEvents.PowerModeChanged -= OnSystemPowerModeChanged;
                 SystemEvents.SessionEnding -= OnSessionEnding;
                 m_isDisposed = true;
-                if (Customization.WMCloseConnectionWhenExitWM && Connection.Connected)
+                if (m_wmCore != null)
                 {
-                    m_wmCore.Disconnect();
-                }
-                // Messages go back to the module only when no SMS utility process is running, so a
-                // running utility keeps receiving them.
-                if (!IsSmsUtilityStarted())
-                {
-                    m_wmCore.SetSMSMode(SMSMode.ReceiveToModule);
+                    Connection.Dispose();
+                    if (Customization.WMCloseConnectionWhenExitWM && Connection.Connected)
+                    {
+                        m_wmCore.Disconnect();
+                    }
+                    // Messages go back to the module only when no SMS utility process is running,
+                    // so a running utility keeps receiving them.
+                    if (!IsSmsUtilityStarted())
+                    {
+                        m_wmCore.SetSMSMode(SMSMode.ReceiveToModule);
+                    }
                 }
                 // Listeners get the Dispose notification while the core is still open.
                 OnWMCoreEvent(DISPOSE);
-                m_wmCore.Dispose();
+                if (m_wmCore != null)
+                {
+                    m_wmCore.Dispose();
+                }
                 if (m_regListener != null)
                 {
                     m_regListener.Dispose();
@@ -2069,11 +2076,11 @@ namespace Logic
             
             if (error != ERROR_CODE_SUCCESS)
             {
-                m_wmCore.GetOperatorDisplayString(ref error);
+                Connection.Operator = m_wmCore.GetOperatorDisplayString(ref error);
             }
             if (error != ERROR_CODE_SUCCESS)
             {
-                m_wmCore.GetOperatorDisplayString(ref error);
+                Connection.Operator = m_wmCore.GetOperatorDisplayString(ref error);
             }
             // Only when the last read still fails is the operator text replaced with the searching
             // text.

@@ -324,7 +324,13 @@ namespace WMClient
             // A running SMSUtility is signalled through the registry; otherwise it is started with
             // "ShowSMS <id>". The using block disposes only the Process object, not the started
             // program.
-            if(WMManager.IsSmsUtilityStarted())
+            if (m_saManager != null)
+            {
+                // The single-app window has the SMS screen in place of the SMS utility.
+                m_saManager.Execute("ShowSMS");
+                ShowWMWindow();
+            }
+            else if(WMManager.IsSmsUtilityStarted())
             {
                 RegistryHandler.TriggerShowSms( mLastKnownSmsID );
             }

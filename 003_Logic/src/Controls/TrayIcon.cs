@@ -70,8 +70,18 @@ namespace Logic.Controls
             m_hidePopupTimer.Elapsed += new ElapsedEventHandler(m_hidePopupTimer_Elapsed);
         }
 
+        /// <summary>
+        /// Puts a new status window in place of the current one (after a resume).
+        /// </summary>
         public void UpdateWindow(Window p_window)
         {
+            lock (mLockUpdateWindow)
+            {
+                m_statusWindow.Close();
+                m_statusWindow = p_window;
+                m_isStatusWindowVisible = false;
+                InitStatusWindow(m_statusWindow);
+            }
         }
 
         #region EventHandlers

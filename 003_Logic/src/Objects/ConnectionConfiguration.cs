@@ -609,7 +609,7 @@ namespace Logic.Objects
             // successful read here.
             if (reasonCode == 0 || reasonCode == (int)CalvalinErrorCode.ERC_ERROR_API_CALLS_NOT_SUPPORTED)
             {
-                OnPropertyChanged("IsNotDefaultConfiguration");
+                OnPropertyChanged("IsRadioNotDefault");
             }
 
             // Whatever was just read becomes the new baseline, so HasRadioChanged is false right

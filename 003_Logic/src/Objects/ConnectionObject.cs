@@ -78,10 +78,8 @@ namespace Logic.Objects
             set
             {
                 m_connectionState = value;
-                // Uses the field directly rather than the Statistics getter, so Statistics must
-                // have been read at least once before the state becomes DeviceConnected.
                 if (m_connectionState == ConnectionState.DeviceConnected)
-                    m_cashedStatistics.HistoryFileUpdated = false;
+                    Statistics.HistoryFileUpdated = false;
 
                 // The image index depends on Connected, so it is recomputed here, before the text
                 // notifications go out.

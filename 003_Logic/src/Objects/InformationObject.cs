@@ -411,9 +411,9 @@ namespace Logic.Objects
             
             set
             {
+                // The value is derived from NetworkDNS2, so a set only makes bindings read it again.
                 if (value != IsDNS2Available)
                 {
-                    IsDNS2Available = value;
                     OnPropertyChanged("IsDNS2Available");
                 }
             }

@@ -491,7 +491,7 @@ namespace Logic.Objects
 					case (int)LockType.ePinOne:
 						tString = m_message.InformationPin;
 						break;
-					case (int)LockType.ePinTwo:
+					case (int)LockType.ePukOne:
 						tString = m_message.InformationPuk;
 						break;
 					case (int)LockType.eLockedByOtherInstance:

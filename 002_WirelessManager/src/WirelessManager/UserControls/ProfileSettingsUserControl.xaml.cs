@@ -112,6 +112,21 @@ namespace WirelessManager.UserControls
         {
             // -1 means the list has no selection.
             m_wmManager.Connection.Profiles.HasSelectedCustomProfile = !(profilList.SelectedIndex == -1);
+            CustomProfile selected = profilList.SelectedItem as CustomProfile;
+            ProfilePassword.Password = selected == null ? string.Empty : selected.Password;
+        }
+
+        /// <summary>
+        /// PasswordBox.Password cannot be bound, so the typed password is copied to the profile
+        /// being edited.
+        /// </summary>
+        private void ProfilePassword_PasswordChanged(object sender, RoutedEventArgs e)
+        {
+            CustomProfile selected = profilList.SelectedItem as CustomProfile;
+            if (selected != null && selected.IsEditing)
+            {
+                selected.Password = ProfilePassword.Password;
+            }
         }
 
         private void AdvancedClick(object sender, RoutedEventArgs e)
@@ -126,12 +141,12 @@ namespace WirelessManager.UserControls
 
         private void AutoRadioButtonClick(object sender, RoutedEventArgs e)
         {
-            m_wmManager.Connection.Profiles.ChoseProfileManual = true;
+            m_wmManager.Connection.Profiles.ChoseProfileManual = false;
         }
 
         private void ManRadioButtonClick(object sender, RoutedEventArgs e)
         {
-            m_wmManager.Connection.Profiles.ChoseProfileManual = false;
+            m_wmManager.Connection.Profiles.ChoseProfileManual = true;
         }
 
         private void DisconnectButtonClick(object sender, RoutedEventArgs e)
