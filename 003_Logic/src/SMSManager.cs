@@ -554,6 +554,8 @@ namespace Logic
                         case SMSGuiTabs.NewMessage:
                             break;
                         default:
+                            // Back on Messages the search box, hidden by the tabs above, shows again.
+                            ShowSearchBox = true;
                             break;
                     }
 
@@ -1343,6 +1345,7 @@ namespace Logic
                     (smsObj.Recivers.GetReciverNumberString().Contains(smsObj.ReplyReference.Recivers.GetReciverNumberString())))
                 {
                     smsObj.ReplyReference.HasReplied = true;
+                    m_smsListOnDisk.UpdateSms(smsObj.ReplyReference);
                 }
 
                 if (smsObj == SMSToShow)
@@ -3172,10 +3175,10 @@ namespace Logic
 
             //To avoid too many calls to OnPropertyChanged("PhoneBook");
 
+            // The groups' member lists are bound in the view too, so they change on the dispatcher
+            // thread as well.
             m_dispatcher.BeginInvoke(System.Windows.Threading.DispatcherPriority.Background, new ThreadStart(
-                () => PhoneBook.DeletePost(post)));
-
-            Groups.ContactDeletedFromPhonebook(post);
+                () => { PhoneBook.DeletePost(post); Groups.ContactDeletedFromPhonebook(post); }));
 
             if (databaseCode == 1)
             {
@@ -3442,7 +3445,11 @@ namespace Logic
                 emptySendList = true;
             }
 
+            // As in SendSMS, the numbers taken above are used; a second pass would map the
+            // entries it marked as taken to other numbers.
+            alreadyGotSendToNumbers = true;
             ParseNumberString();
+            alreadyGotSendToNumbers = false;
 
             NewSMS.DateTime = DateTime.Now;
 
@@ -3457,7 +3464,11 @@ namespace Logic
             NewSMS = new SMSObject();
             NewSMS.SmsMessageTextBoxUpdate += OnSmsMessageTextBoxUpdate;
             OnPropertyChanged("NewSMS");
-            this.SMSList.AddSMS(sms);
+            // An edited draft is already in the list.
+            if (SMSList.SMSs.IndexOf(sms, 0) < 0)
+            {
+                this.SMSList.AddSMS(sms);
+            }
             m_smsListOnDisk.UpdateSms(sms);
 
             SelectedTab = (int)SMSGuiTabs.Messages;

@@ -175,7 +175,8 @@ namespace SMSUtility
 		/// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
 		private void helpButton_Click(object sender, RoutedEventArgs e)
 		{
-
+			// The same help as F1 (OnHelpPressedHandler).
+			m_smsManager.HelpCommand.Execute("SMSManager");
 		}
 
 		/// <summary>

@@ -45,7 +45,7 @@ namespace Logic.DataSource
                     new XElement("DeliveryReport", RegistryHandler.GetDefaultIsSMSDeliveryReportEnabled()),
                     new XElement("StatusReport", "false"),
                     new XElement("RequestReply", "false"),
-                    new XElement("ConnectionType", (int)Calvalin.SOLDAFEN.SMSConnectionType.ExistingConnection),
+                    new XElement("ConnectionType", (int)Calvalin.SOLDAFEN.SMSConnectionType.CircuitSwitchedAuto),
                     new XElement("MaxConcatenated", RegistryHandler.GetDefaultSMSMaxLength()),
                     new XElement("AutoRetrySending", "false"),
                     new XElement("ShowClassZeroSMS", "true"),

@@ -37,9 +37,9 @@ namespace Logic.Objects
                 if (m_isEditing != value)
                 {
                     m_isEditing = value;
-                    // Leaving edit mode goes through CancelEdit, which restores the name if an
-                    // edit is still open. The inner IsEditing = false does not recurse, because
-                    // the field is already false.
+                    // Leaving edit mode goes through CancelEdit, which finds the edit closed and
+                    // reverts nothing. The inner IsEditing = false does not recurse, because the
+                    // field is already false.
                     if (!value)
                         CancelEdit();
                     OnPropertyChanged("IsEditing");
@@ -80,9 +80,9 @@ namespace Logic.Objects
 
         public void CancelEdit()
         {
-            // m_originalName is non-null only between StartEdit and SaveEdit, so only an unsaved
-            // edit is reverted.
-            if (m_originalName != null)
+            // Only an open edit is reverted, to the name from StartEdit; a new group goes back to
+            // having none.
+            if (m_isEditing)
             {
                 Name = m_originalName;
                 OnPropertyChanged("Name");
@@ -137,8 +137,7 @@ namespace Logic.Objects
                 return;
             }
 
-            // Must be cleared before IsEditing is set to false below; otherwise CancelEdit would
-            // revert the name just saved.
+            // IsEditing is set to false below, after which CancelEdit reverts nothing.
             m_originalName = null;
 
             // The member list is rebuilt entirely from the selection flags. A contact with no

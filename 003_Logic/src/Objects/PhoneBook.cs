@@ -6,6 +6,7 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Data;
 using System.IO;
+using System.Text.RegularExpressions;
 using Logic.DataSource;
 
 namespace Logic.Objects
@@ -29,6 +30,7 @@ namespace Logic.Objects
                 {
                     m_sortOrder = value;
                     OnPropertyChanged("SortOrder");
+                    FilterPhoneBook();
                 }
             }
         }
@@ -42,6 +44,7 @@ namespace Logic.Objects
                 {
                     m_searchName = value;
                     OnPropertyChanged("SearchName");
+                    FilterPhoneBook();
                 }
             }
         }
@@ -72,7 +75,7 @@ namespace Logic.Objects
             m_thePhoneBook = new ObservableCollection<PhoneBookPostObject>();
 
             m_data = new CollectionViewSource();
-            // The view sorts by Name ascending, whatever SortOrder holds.
+            // The view sorts by Name in the direction SortOrder gives, see FilterPhoneBook.
             m_data.Source = m_thePhoneBook;
             SortDescription sd = new SortDescription();
             sd.PropertyName = "Name";
@@ -87,9 +90,16 @@ namespace Logic.Objects
             }
         }
 
+        /// <summary>
+        /// Shows the contacts whose name starts with SearchName (case ignored, as the search box
+        /// of the messages does), and those being edited, such as a new one, sorted by name as
+        /// SortOrder says.
+        /// </summary>
         public void FilterPhoneBook()
         {
-
+            // Sorting first: a change of the source's sort applies its own settings to the view again.
+            m_data.SortDescriptions[0] = new SortDescription("Name", (m_sortOrder == PhoneBookSortOrder.NameDes) ? ListSortDirection.Descending : ListSortDirection.Ascending);
+            m_data.View.Filter = (m_searchName.Length == 0) ? null : new Predicate<object>(p => ((PhoneBookPostObject)p).IsEditing || ((PhoneBookPostObject)p).Name.StartsWith(m_searchName, StringComparison.CurrentCultureIgnoreCase));
         }
         /// <summary>
         /// Adds a new post item to the phone book. Does not add it to the disk PhoneBook.
@@ -151,21 +161,9 @@ namespace Logic.Objects
                 {
                     string line = readText.ReadLine();
                     //file format is csv (Name,Number)
-                    string[] arr = null;
-                    // Quoted name containing a comma: the quoted separator is swapped for a
-                    // placeholder so only the unquoted comma splits. For "Smith, J","123" the name
-                    // keeps its comma, and the quote characters remain in both fields.
-                    if(line.Contains('"') || line.Contains("'"))
-                    {
-                        line = line.Replace("\",\"", "#1827#");
-                        line = line.Replace("','", "#1827#");
-                        arr = line.Split(new char[] { ',' });
-                        arr[0] = arr[0].Replace("#1827#", ","); 
-                    }
-                    else
-                    {
-                        arr = line.Split(new char[] { ',' });
-                    }
+                    // Only commas outside quotes split, and a field in "..." or '...' loses its
+                    // quotes: "Smith, J","123" gives Smith, J and 123, while O'Brien,123 stays.
+                    string[] arr = Regex.Matches(line, "(?:^|,)\\s*(?:\"(?<f>[^\"]*)\"|'(?<f>[^']*)'|(?<f>[^,]*))").Cast<Match>().Select(m => m.Groups["f"].Value).ToArray();
                     
                     // Lines that do not split into exactly two fields are skipped without error.
                     if (arr != null && arr.Length == 2 )

@@ -89,12 +89,10 @@ namespace Logic.Objects
             this.m_savedConfigValues.Add("ShowAnimationOnNewSMS", this.ShowAnimationOnNewSMS);
             this.m_savedConfigValues.Add("UseSIMServiceCenterNumber", this.UseSIMServiceCenterNumber);
             this.m_savedConfigValues.Add("UseCustomDataPath", this.UseCustomDataPath);
-            // The applied path is recorded before the next line clears it, so the snapshot keeps
-            // the loaded path while the defaults get an empty one.
+            // The snapshot and the applied path keep the loaded path; the defaults get an empty one.
             this.m_savedConfigValues.Add("SmsDataPath", m_SmsDataPath);
             this.m_savedConfigValues.Add("UseCustomSound", this.UseCustomSound);
             this.m_savedConfigValues.Add("NewSMSSoundPath", this.NewSMSSoundPath);
-            m_SmsDataPath = string.Empty;
             int status = 0;
             // The service-centre number returned here is the default, and SIMServiceCenter exposes
             // it. The status is not checked.
@@ -113,7 +111,7 @@ namespace Logic.Objects
             this.m_dafaultConfigValues.Add("ShowAnimationOnNewSMS", false);
             this.m_dafaultConfigValues.Add("UseSIMServiceCenterNumber", true);
             this.m_dafaultConfigValues.Add("UseCustomDataPath", false);
-            this.m_dafaultConfigValues.Add("SmsDataPath", m_SmsDataPath);
+            this.m_dafaultConfigValues.Add("SmsDataPath", string.Empty);
             this.m_dafaultConfigValues.Add("UseCustomSound", false);
             this.m_dafaultConfigValues.Add("NewSMSSoundPath", string.Empty);
             // Combo-box labels are localized, so a language change has to rebuild them.
@@ -322,9 +320,11 @@ namespace Logic.Objects
         /// </summary>
         private void ApplyConfigTabSettings()
         {
-            // The applied path is taken from the edit field before the comparison that follows.
+            // The edit path is compared with the applied one before it becomes the applied path,
+            // so a changed folder reloads the message list from the new folder.
+            bool pathHasChanged = this.HasSmsDataPathChanged;
             m_SmsDataPath = this.SmsDataPath;
-            if (this.HasSmsDataPathChanged)
+            if (pathHasChanged)
             {
                 SMSManager manager = SMSManager.Instance();
                 manager.UpdateSmsDataBasePath();
@@ -599,7 +599,7 @@ namespace Logic.Objects
                     // previous value.
                     try
                     {
-                        this.ServiceCenter = (string) this.m_dafaultConfigValues[this.ServiceCenter];
+                        this.ServiceCenter = (string) this.m_dafaultConfigValues["ServiceCenter"];
                     }
                     catch
                     {
@@ -1079,8 +1079,8 @@ namespace Logic.Objects
         }
 
         /// <summary>
-        /// This is the edit copy. The applied copy changes only in ApplyConfigTabSettings,
-        /// GetSavedConfigTabSettings and the constructor.
+        /// This is the edit copy. The applied copy changes only in ApplyConfigTabSettings and
+        /// GetSavedConfigTabSettings.
         /// </summary>
         public string SmsDataPath
         {

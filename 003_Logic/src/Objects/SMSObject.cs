@@ -801,8 +801,10 @@ namespace Logic.Objects
 
         public bool IsMessageStoredOnSim(string imsi, SMSContent smsContent)
         {
-            // Only the SIM index is compared. The IMSI argument is not used.
-            if (this.SIMIndex != smsContent.index) {
+            // The SIM index and the text are compared; a message taken off the SIM keeps its old
+            // index, and a new message may since have landed in that slot. The IMSI argument is
+            // not used.
+            if (this.SIMIndex != smsContent.index || this.Text != smsContent.text) {
                 return false;
             }
             return true;

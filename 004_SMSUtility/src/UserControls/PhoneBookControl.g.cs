@@ -65,7 +65,10 @@ namespace SMSUtility.UserControls {
         }
 
         private void SavePostButtonClick(object sender, System.Windows.RoutedEventArgs e) {
-            if (m_contactNameField.Text.Length > 16 && m_isSavedToSim) {
+            // The contact of this button is checked, not the name field and SIM box of whichever
+            // row was loaded last.
+            Logic.Objects.PhoneBookPostObject post = ((System.Windows.Controls.Button)sender).CommandParameter as Logic.Objects.PhoneBookPostObject;
+            if (post.Name.Length > 16 && post.IsSavedOnSim) {
                 Logic.Controls.MessageBoxResult result = Logic.Controls.MessageBox.Show(
                     Logic.Lang.SmsMessage.Instance().MessageBoxSaveToSimNameText,
                     Logic.Lang.SmsMessage.Instance().MessageBoxSaveToSimNameHeader,
@@ -73,11 +76,9 @@ namespace SMSUtility.UserControls {
                     Logic.Controls.MessageBoxImage.Warning,
                     Logic.Controls.MessageBoxIcon.Application);
                 if (result == Logic.Controls.MessageBoxResult.Ok) {
-                    Logic.Objects.PhoneBookPostObject post = ((System.Windows.Controls.Button)sender).CommandParameter as Logic.Objects.PhoneBookPostObject;
                     m_smsManager.SavePostToPhoneBook(post);
                 }
             } else {
-                Logic.Objects.PhoneBookPostObject post = ((System.Windows.Controls.Button)sender).CommandParameter as Logic.Objects.PhoneBookPostObject;
                 m_smsManager.SavePostToPhoneBook(post);
             }
         }

@@ -195,7 +195,7 @@ namespace SMSUtility.UserControls {
             m_smsManager.SMSToShow.IsProcessing = true;
             m_smsManager.ClearSmsText();
             m_smsManager.ClearSelectedPhoneBookPosts();
-            Logic.Objects.SMSObject sms = new Logic.Objects.SMSObject(m_smsManager.SMSToShow.SMSContent);
+            Logic.Objects.SMSObject sms = new Logic.Objects.SMSObject() { Text = m_smsManager.SMSToShow.Text };
             m_smsManager.SendToNumbers = string.Empty;
             m_smsManager.EditForwardMessage(sms);
             m_smsManager.SelectedTab = 1;
@@ -219,6 +219,7 @@ namespace SMSUtility.UserControls {
             if (m_smsManager.Configuration.IncludeSMSBodyInReply) {
                 m_smsManager.NewSMS.Text = sms.Text;
             }
+            m_smsManager.NewSMS.ReplyReference = sms;
             m_smsManager.SelectedTab = 1;
             m_smsManager.SMSToShow.IsProcessing = false;
             m_smsManager.CloseReplySMS();

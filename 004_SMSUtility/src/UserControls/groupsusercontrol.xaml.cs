@@ -56,10 +56,10 @@ namespace SMSUtility.UserControls {
     /// <param name="e"></param>
     private void CancelEditPostButtonClick(object sender, System.Windows.RoutedEventArgs e) {
       var group = (sender as System.Windows.Controls.Button).CommandParameter as ContactGroupObject;
-      // A group without a name is taken as newly added and not yet saved, so cancelling removes it
-      // instead of restoring old values.
+      // Cancelling gives the group back its name from before the edit; a group that had none is the
+      // newly added one, so it is removed, from the file too.
+      group.CancelEdit();
       if (group.Name != null) {
-        group.CancelEdit();
         return;
       }
 
