@@ -1018,10 +1018,11 @@ namespace Logic
 
         private void OnSMSRecivedEvent(Object sender, SMSRecivedEventArgs e)
         {
-            // -1 is sent when the SMS utility is running or storing failed.
+            // -1 is sent when the SMS utility is running or storing failed. In single-app mode
+            // the SMS utility's manager runs in this process and stores the message itself.
             var index = -1;
 
-            if (!IsSmsUtilityStarted())
+            if (!IsSmsUtilityStarted() && !Customization.RunInSingleAppMode)
             {
                 var sms = new SMSObject(e.SMS);
                 sms.Recivers.TheRecivers.Add(
