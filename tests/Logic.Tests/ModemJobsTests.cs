@@ -16,30 +16,6 @@ namespace Logic.Tests
     /// </summary>
     public class ModemJobsTests
     {
-        private static IDevice OpenDevice()
-        {
-            IDevice device = Device.GetDeviceInterface();
-            Assert.Equal(0, device.Open());
-            return device;
-        }
-
-        /// <summary>
-        /// Waits up to a few seconds for what an event brings.
-        /// </summary>
-        private static bool WaitFor(Func<bool> condition)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end)
-                {
-                    return false;
-                }
-                Thread.Sleep(20);
-            }
-            return true;
-        }
-
         private static NetworkSelection ScanNetworks(IDevice device)
         {
             NetworkSelection selection = new NetworkSelection(device);
@@ -57,7 +33,7 @@ namespace Logic.Tests
         [Fact]
         public void ProfileMadeCurrentIsListedAndSelected()
         {
-            IDevice device = OpenDevice();
+            IDevice device = ModemHelper.OpenDevice();
             ProfilesObject profiles = new ProfilesObject();
             profiles.Initialize(device);
             // As WMManager.OnProfileStatusChangedEvent takes the current profile.
@@ -76,7 +52,7 @@ namespace Logic.Tests
             {
                 Assert.Equal(0, error);
                 Assert.Equal(0, device.SetCurrentProfile(id));
-                Assert.True(WaitFor(() => profiles.CurrentProfile.ID == id));
+                Assert.True(ModemHelper.WaitFor(() => profiles.CurrentProfile.ID == id));
                 profiles.UpdateProfileList();
 
                 CustomProfile listed = profiles.CustomProfileList.Single(p => p.ID == id);
@@ -100,10 +76,10 @@ namespace Logic.Tests
         [Fact]
         public void NetworkScanListsNetworksAndPreselectsTheCurrentOne()
         {
-            IDevice device = OpenDevice();
+            IDevice device = ModemHelper.OpenDevice();
             NetworkSelection selection = ScanNetworks(device);
 
-            Assert.True(WaitFor(() => !selection.IsUpdatingNetworkList));
+            Assert.True(ModemHelper.WaitFor(() => !selection.IsUpdatingNetworkList));
             Assert.Equal(string.Empty, selection.ErrorMessage);
             int error = 0;
             Assert.Equal(device.GetOperatorDisplayString(ref error), selection.SelectedNetwork.Name);
@@ -114,7 +90,7 @@ namespace Logic.Tests
         [Fact]
         public void NetworkScanWithTheRadioOffShowsTheDeviceError()
         {
-            IDevice device = OpenDevice();
+            IDevice device = ModemHelper.OpenDevice();
             int error = 0;
             RadioMode mode = device.GetRadioMode(ref error);
             device.SetRadioState(false, mode);
@@ -138,9 +114,9 @@ namespace Logic.Tests
         [Fact]
         public void ManualSelectionRoamsOnThePartnerAndAutomaticReturnsHome()
         {
-            IDevice device = OpenDevice();
+            IDevice device = ModemHelper.OpenDevice();
             NetworkSelection selection = ScanNetworks(device);
-            Assert.True(WaitFor(() => !selection.IsUpdatingNetworkList));
+            Assert.True(ModemHelper.WaitFor(() => !selection.IsUpdatingNetworkList));
             NetworkDataObject partner = selection.NetworkList.First(n => n.Availability == WMMessage.Instance().PLMNAvabilityAvailable);
             NetworkDataObject barred = selection.NetworkList.First(n => n.Availability == WMMessage.Instance().PLMNAvabilityForbidden);
             int error = 0;
@@ -150,7 +126,7 @@ namespace Logic.Tests
                 Assert.NotEqual(0, device.SetPLMNSelectionMode(1, new PLMNData { networkCode = barred.NetworkCode, rat = barred.RAT }));
                 Assert.Equal(0, device.SetPLMNSelectionMode(1, new PLMNData { networkCode = partner.NetworkCode, rat = partner.RAT }));
 
-                Assert.True(WaitFor(() => !selection.IsAutomaticSelected));
+                Assert.True(ModemHelper.WaitFor(() => !selection.IsAutomaticSelected));
                 NetworkStatus status = device.GetNetworkStatus(ref error);
                 Assert.Equal(RegistrationType.Roaming, status.registration);
                 Assert.Equal(partner.Name, device.GetOperatorDisplayString(ref error));
@@ -159,14 +135,14 @@ namespace Logic.Tests
             {
                 device.SetPLMNSelectionMode(0, new PLMNData());
             }
-            Assert.True(WaitFor(() => selection.IsAutomaticSelected));
+            Assert.True(ModemHelper.WaitFor(() => selection.IsAutomaticSelected));
             Assert.Equal(RegistrationType.DeviceRegisterHome, device.GetNetworkStatus(ref error).registration);
         }
 
         [Fact]
         public void MessageToOwnNumberIsSentReportedAndReceived()
         {
-            IDevice device = OpenDevice();
+            IDevice device = ModemHelper.OpenDevice();
             int error = 0;
             string ownNumber = device.GetMSISDN(ref error);
             int simMessages = device.GetSMSStorageStatus(ref error).nbrOfSMSOnSIM;
@@ -221,7 +197,7 @@ namespace Logic.Tests
             list.AddSMS(sms);
             hasSendReturned = true;
 
-            Assert.True(WaitFor(() => received != null && receiver.DeliveryReport != null));
+            Assert.True(ModemHelper.WaitFor(() => received != null && receiver.DeliveryReport != null));
             Assert.True(wasSentAfterReturn);
             Assert.Equal(SMSStatus.Sent, receiver.SMSStatus);
             Assert.Equal("Are you there?", received.Text);
@@ -233,7 +209,7 @@ namespace Logic.Tests
         [Fact]
         public void MessageKeptOnTheSimIsFoundAgainBySimSync()
         {
-            IDevice device = OpenDevice();
+            IDevice device = ModemHelper.OpenDevice();
             int error = 0;
             int simMessages = device.GetSMSStorageStatus(ref error).nbrOfSMSOnSIM;
             SMSObject sms = new SMSObject();

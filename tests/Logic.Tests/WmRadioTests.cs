@@ -17,31 +17,10 @@ namespace Logic.Tests
     /// </summary>
     public class WmRadioTests
     {
-        private static IDevice OpenDevice()
-        {
-            IDevice device = Device.GetDeviceInterface();
-            Assert.Equal(0, device.Open());
-            return device;
-        }
-
-        private static bool WaitFor(Func<bool> condition)
-        {
-            DateTime end = DateTime.UtcNow.AddSeconds(5);
-            while (!condition())
-            {
-                if (DateTime.UtcNow > end)
-                {
-                    return false;
-                }
-                Thread.Sleep(20);
-            }
-            return true;
-        }
-
         [Fact]
         public void AppliedRadioSettingsReachTheDeviceAndBecomeTheBaseline()
         {
-            IDevice device = OpenDevice();
+            IDevice device = ModemHelper.OpenDevice();
             ConnectionConfiguration config = new ConnectionConfiguration(WMMessage.Instance(), device);
             config.GetModuleRadioConfig();
             Assert.False(config.HasRadioChanged);
@@ -56,7 +35,7 @@ namespace Logic.Tests
                 Assert.True(config.HasRadioChanged);
                 config.ApplyRadioConfig();
 
-                Assert.True(WaitFor(() => device.GetRadioMode(ref error) == RadioMode.Radio2GOnly && !config.HasRadioChanged));
+                Assert.True(ModemHelper.WaitFor(() => device.GetRadioMode(ref error) == RadioMode.Radio2GOnly && !config.HasRadioChanged));
                 Assert.False(device.GetAutoRadioState(ref error));
                 Assert.True(device.GetRadioState(ref error));
                 Assert.True(config.IsRatRecentlyChanged);
@@ -68,13 +47,13 @@ namespace Logic.Tests
                 config.RAT = mode;
                 config.ApplyRadioConfig();
             }
-            Assert.True(WaitFor(() => device.GetRadioMode(ref error) == mode && device.GetAutoRadioState(ref error) && !config.IsApplyingRadioConfig));
+            Assert.True(ModemHelper.WaitFor(() => device.GetRadioMode(ref error) == mode && device.GetAutoRadioState(ref error) && !config.IsApplyingRadioConfig));
         }
 
         [Fact]
         public void RadioSwitchedOffFromTheTrayIsReadBackOff()
         {
-            IDevice device = OpenDevice();
+            IDevice device = ModemHelper.OpenDevice();
             ConnectionConfiguration config = new ConnectionConfiguration(WMMessage.Instance(), device);
             config.GetModuleRadioConfig();
             int error = 0;
@@ -83,7 +62,7 @@ namespace Logic.Tests
                 // As Window1.radioMenuItem_Click.
                 config.IsRadioStateOn = false;
                 config.ApplyRadioConfig();
-                Assert.True(WaitFor(() => !device.GetRadioState(ref error) && !config.HasRadioChanged));
+                Assert.True(ModemHelper.WaitFor(() => !device.GetRadioState(ref error) && !config.HasRadioChanged));
 
                 // The settings dialog reads the module again when it is opened.
                 ConnectionConfiguration reopened = new ConnectionConfiguration(WMMessage.Instance(), device);
@@ -96,7 +75,7 @@ namespace Logic.Tests
                 config.IsRadioStateOn = true;
                 config.ApplyRadioConfig();
             }
-            Assert.True(WaitFor(() => device.GetRadioState(ref error) && device.GetNetworkStatus(ref error).hasService));
+            Assert.True(ModemHelper.WaitFor(() => device.GetRadioState(ref error) && device.GetNetworkStatus(ref error).hasService));
         }
     }
 }
