@@ -205,7 +205,6 @@ namespace Calvalin.SOLDAFEN.Win7Client.MAPI
     public class HpCaslComponent
     {
         private static readonly HpCaslComponent m_instance = new HpCaslComponent();
-        private bool m_isInitialized;
 
         private HpCaslComponent()
         {
@@ -216,9 +215,11 @@ namespace Calvalin.SOLDAFEN.Win7Client.MAPI
             get { return m_instance; }
         }
 
+        /// <summary>
+        /// The stand-in has nothing to start.
+        /// </summary>
         public void InitializeComponent()
         {
-            m_isInitialized = true;
         }
     }
 }

@@ -37,11 +37,6 @@ namespace Logic.Objects
                 if (m_isEditing != value)
                 {
                     m_isEditing = value;
-                    // Leaving edit mode goes through CancelEdit, which finds the edit closed and
-                    // reverts nothing. The inner IsEditing = false does not recurse, because the
-                    // field is already false.
-                    if (!value)
-                        CancelEdit();
                     OnPropertyChanged("IsEditing");
                 }
             }
@@ -136,9 +131,6 @@ namespace Logic.Objects
                                 MessageBoxIcon.SMS);
                 return;
             }
-
-            // IsEditing is set to false below, after which CancelEdit reverts nothing.
-            m_originalName = null;
 
             // The member list is rebuilt entirely from the selection flags. A contact with no
             // number selected drops out of the group.

@@ -146,9 +146,9 @@ namespace Logic.Objects
         /// A sorted copy of the messages of one folder. It is a copy, so the caller may change the
         /// list of messages while going through it.
         /// </summary>
-        public IEnumerable<SMSObject> GetFilteredList(SMSGuiStatus status)
+        public List<SMSObject> GetFilteredList(SMSGuiStatus status)
         {
-            return sort(m_smss.ToArray().Where(sms => sms.Status == status));
+            return sort(m_smss.ToArray().Where(sms => sms.Status == status)).ToList();
         }
 
         /// <summary>
@@ -195,7 +195,7 @@ namespace Logic.Objects
 
         private void updateFilteredList()
         {
-            m_filteredSMSs = GetFilteredList(m_filter).ToList();
+            m_filteredSMSs = GetFilteredList(m_filter);
             OnPropertyChanged("FilteredSMSs");
         }
 
@@ -214,13 +214,13 @@ namespace Logic.Objects
             switch (m_sortOrder)
             {
                 case SmsSortOrder.DateTimeAsc:
-                    return smss.OrderBy(sms => sms.DateTime).ToList();
+                    return smss.OrderBy(sms => sms.DateTime);
                 case SmsSortOrder.NameAsc:
-                    return smss.OrderBy(getSortName, StringComparer.CurrentCultureIgnoreCase).ToList();
+                    return smss.OrderBy(getSortName, StringComparer.CurrentCultureIgnoreCase);
                 case SmsSortOrder.NameDes:
-                    return smss.OrderByDescending(getSortName, StringComparer.CurrentCultureIgnoreCase).ToList();
+                    return smss.OrderByDescending(getSortName, StringComparer.CurrentCultureIgnoreCase);
                 default:
-                    return smss.OrderByDescending(sms => sms.DateTime).ToList();
+                    return smss.OrderByDescending(sms => sms.DateTime);
             }
         }
 

@@ -1,8 +1,6 @@
 namespace SoldafenFramework
 {
-    using System;
     using System.IO;
-    using Calvalin.SOLDAFEN.Debug;
     using Calvalin.SOLDAFEN.Win7Client.RegistryManagement;
 
     /// <summary>
@@ -15,19 +13,7 @@ namespace SoldafenFramework
         /// </summary>
         public static bool IsSystemOkToStartApplication
         {
-            get
-            {
-                try
-                {
-                    string path = RegistryManager.WMCorePath;
-                    return !String.IsNullOrEmpty(path) && Directory.Exists(path);
-                }
-                catch (Exception ex)
-                {
-                    SoldafenDbg.LogException(ex, Block.BLOCK_FRAMEWORK, "Registry.IsSystemOkToStartApplication", "Failed to read the core path: ");
-                    return false;
-                }
-            }
+            get { return Directory.Exists(RegistryManager.WMCorePath); }
         }
     }
 }
