@@ -2,8 +2,10 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using System.Text.RegularExpressions;
 using System.Threading;
 using Calvalin.SOLDAFEN.Debug;
@@ -17,7 +19,8 @@ namespace Calvalin.SOLDAFEN
     /// the calls. Events go only to handlers given to RegisterCallback for types started with
     /// StartNotify, on the modem's own background thread, a moment after the causing call has
     /// returned. The identity (IMSI, ICCID, MSISDN, PIN, PUK, operator) is plain data below; the
-    /// files the core writes (ConnectionProfiles.csv, history.dat) are in RegistryManager.WMCorePath.
+    /// files the core writes (ConnectionProfiles.csv, history.dat) are in RegistryManager.WMCorePath,
+    /// beside the state file with what the SIM and the core keep across starts.
     /// </summary>
     public class SimulatedModem : IDevice
     {
@@ -85,6 +88,21 @@ namespace Calvalin.SOLDAFEN
         private readonly Dictionary<EventType, List<Delegate>> m_callbacks = new Dictionary<EventType, List<Delegate>>();
         private readonly List<EventType> m_startedNotifications = new List<EventType>();
         private bool m_isOpen;
+        private bool m_isPoweredUp;
+        private const string STATE_FILE_NAME = "SimulatedModem.txt";
+
+        /// <summary>
+        /// What the SIM (codes, tries, PIN lock, messages, phone book) and the core (profiles,
+        /// radio, connection and network settings, frequency bands, GPS configs, reference
+        /// counters) keep across starts, in the state file.
+        /// </summary>
+        private static readonly string[] m_keptFields =
+        {
+            nameof(m_pin), nameof(m_puk), nameof(m_pinTriesLeft), nameof(m_pukTriesLeft), nameof(m_pinLockEnabled), nameof(m_simSms), nameof(m_phoneBook),
+            nameof(m_profiles), nameof(m_nextProfileId), nameof(m_currentProfileId), nameof(m_autoRadioOn), nameof(m_sleepRadioOn), nameof(m_radioMode),
+            nameof(m_autoConnect), nameof(m_autoConnectAfterSleep), nameof(m_plmnSelectionMode), nameof(m_manualNetwork), nameof(m_frequencyBands),
+            nameof(m_gpsSuplConfig), nameof(m_gpsAutoSensingConfig), nameof(m_nextDeliveryReference), nameof(m_nextMessageReference)
+        };
 
         // Identity
         private string m_imei = "350000000000001";
@@ -159,7 +177,6 @@ namespace Calvalin.SOLDAFEN
         private GpsSupport m_gpsSupport = new GpsSupport { standAlone = true, lto = true, supl = true, singleShot = true };
         private GpsState m_gpsState;
         private int m_gpsSession;
-        private int m_gpsPort = 5;
         private GpsSuplConfig m_gpsSuplConfig;
         private GpsAutoSensingConfig m_gpsAutoSensingConfig;
 
@@ -199,22 +216,29 @@ namespace Calvalin.SOLDAFEN
             writeConnectionProfiles();
             writeHistory(null, null);
 
-            // The module powers up with the start-up radio state and registers on the home network;
-            // a SIM with its PIN lock on wants the PIN first.
-            m_lockType = m_pinLockEnabled ? LockType.Pin1 : LockType.Unlocked;
-            m_radioOn = m_autoRadioOn;
-            m_network = m_radioOn && m_lockType == LockType.Unlocked ? HOME_NETWORK : NO_NETWORK;
-
             Thread eventThread = new Thread(eventLoop);
             eventThread.IsBackground = true;
             eventThread.Name = "SimulatedModem";
             eventThread.Start();
         }
 
+        /// <summary>
+        /// At the first Open the module powers up with what the SIM and the core kept: the SIM
+        /// wants its PUK when the PIN tries are used up, else its PIN when the PIN lock is on; the
+        /// radio takes the start-up state and registers as at any unlock.
+        /// </summary>
         public int Open()
         {
             lock (m_lock)
             {
+                if (!m_isPoweredUp)
+                {
+                    m_isPoweredUp = true;
+                    readState();
+                    m_lockType = m_pukTriesLeft == 0 ? LockType.Sim_Blocked : m_pinTriesLeft == 0 ? LockType.Puk1 : m_pinLockEnabled ? LockType.Pin1 : LockType.Unlocked;
+                    m_radioOn = m_autoRadioOn;
+                    updateRegistration();
+                }
                 m_isOpen = true;
                 return ERROR_SUCCESS;
             }
@@ -250,6 +274,102 @@ namespace Calvalin.SOLDAFEN
             }
             return error;
         }
+
+        #region State kept across starts
+
+        /// <summary>
+        /// Reads the state file: one "field=value" line per kept field, one per item of a list. A
+        /// field the file does not name keeps its start value.
+        /// </summary>
+        private void readState()
+        {
+            string path = RegistryManager.WMCorePath + STATE_FILE_NAME;
+            try
+            {
+                if (!File.Exists(path))
+                {
+                    return;
+                }
+                ILookup<string, string> lines = File.ReadAllLines(path).Select(l => l.Split(new[] { '=' }, 2)).Where(p => p.Length == 2).ToLookup(p => p[0], p => p[1]);
+                foreach (string name in m_keptFields.Where(n => lines.Contains(n)))
+                {
+                    FieldInfo field = typeof(SimulatedModem).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
+                    IList list = field.GetValue(this) as IList;
+                    if (list == null)
+                    {
+                        field.SetValue(this, fromText(field.FieldType, lines[name].Last()));
+                        continue;
+                    }
+                    list.Clear();
+                    foreach (string text in lines[name])
+                    {
+                        list.Add(fromText(field.FieldType.GetGenericArguments()[0], text));
+                    }
+                }
+            }
+            catch (Exception ex)
+            {
+                SoldafenDbg.LogException(ex, Block.BLOCK_WM_CORE, "SimulatedModem.readState", "Could not read {0}", path);
+            }
+        }
+
+        /// <summary>
+        /// Writes the kept fields to the state file, at each change. Each program has its own
+        /// modem on the file, read at its start: the last write wins.
+        /// </summary>
+        private void writeState()
+        {
+            string path = RegistryManager.WMCorePath + STATE_FILE_NAME;
+            lock (m_lock)
+            {
+                try
+                {
+                    List<string> lines = new List<string>();
+                    foreach (string name in m_keptFields)
+                    {
+                        object value = typeof(SimulatedModem).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
+                        lines.AddRange(((value as IList) ?? new[] { value }).Cast<object>().Select(item => name + "=" + toText(item)));
+                    }
+                    File.WriteAllLines(path, lines.ToArray());
+                }
+                catch (Exception ex)
+                {
+                    SoldafenDbg.LogException(ex, Block.BLOCK_WM_CORE, "SimulatedModem.writeState", "Could not write {0}", path);
+                }
+            }
+        }
+
+        /// <summary>
+        /// A value as one line of text: a simple value escaped, a record its public fields
+        /// separated by tabs.
+        /// </summary>
+        private static string toText(object value)
+        {
+            if (value is IConvertible)
+            {
+                return Uri.EscapeDataString(Convert.ToString(value, CultureInfo.InvariantCulture));
+            }
+            return string.Join("\t", value.GetType().GetFields(BindingFlags.Public | BindingFlags.Instance).Select(f => toText(f.GetValue(value) ?? string.Empty)));
+        }
+
+        private static object fromText(Type type, string text)
+        {
+            if (typeof(IConvertible).IsAssignableFrom(type))
+            {
+                text = Uri.UnescapeDataString(text);
+                return type.IsEnum ? Enum.Parse(type, text) : Convert.ChangeType(text, type, CultureInfo.InvariantCulture);
+            }
+            object record = Activator.CreateInstance(type);
+            FieldInfo[] fields = type.GetFields(BindingFlags.Public | BindingFlags.Instance);
+            string[] values = text.Split('\t');
+            for (int i = 0; i < fields.Length && i < values.Length; i++)
+            {
+                fields[i].SetValue(record, fromText(fields[i].FieldType, values[i]));
+            }
+            return record;
+        }
+
+        #endregion
 
         #region Notifications
 
@@ -621,6 +741,7 @@ namespace Calvalin.SOLDAFEN
             {
                 bool isModeChanged = mode != m_radioMode;
                 m_radioMode = mode;
+                writeState();
                 if (on != m_radioOn)
                 {
                     m_radioOn = on;
@@ -649,6 +770,7 @@ namespace Calvalin.SOLDAFEN
         public void SetAutoRadioState(bool on, RadioMode mode)
         {
             m_autoRadioOn = on;
+            writeState();
         }
 
         public bool GetSleepRadioState(ref int error)
@@ -660,6 +782,7 @@ namespace Calvalin.SOLDAFEN
         public void SetSleepRadioState(bool on)
         {
             m_sleepRadioOn = on;
+            writeState();
         }
 
         public WirelessDisableState GetWirelessDisableState(ref int error)
@@ -697,6 +820,7 @@ namespace Calvalin.SOLDAFEN
                     FrequencyBands type = m_frequencyBands[i].type;
                     m_frequencyBands[i] = new FrequencyBand { type = type, isEnabled = bands.Any(b => b.type == type && b.isEnabled) };
                 }
+                writeState();
                 return ERROR_SUCCESS;
             }
         }
@@ -857,6 +981,7 @@ namespace Calvalin.SOLDAFEN
                 {
                     m_manualNetwork = network;
                 }
+                writeState();
                 raise(EventType.PLMNSelectionMode, new PLMNSelectionModeEventArgs { SelectionMode = mode });
                 updateRegistration();
                 return ERROR_SUCCESS;
@@ -992,6 +1117,7 @@ namespace Calvalin.SOLDAFEN
         public void SetAutoConnect(bool on)
         {
             m_autoConnect = on;
+            writeState();
         }
 
         public bool GetAutoconnectAfterSleep(ref int error)
@@ -1003,6 +1129,7 @@ namespace Calvalin.SOLDAFEN
         public void SetAutoconnectAfterSleep(bool on)
         {
             m_autoConnectAfterSleep = on;
+            writeState();
         }
 
         public string GetIPAddress(ref int error)
@@ -1147,6 +1274,7 @@ namespace Calvalin.SOLDAFEN
                 if (error == ERROR_SUCCESS)
                 {
                     m_currentProfileId = id;
+                    writeState();
                     raise(EventType.ProfileStatusChanged, new ProfileStatusChangedEventArgs
                     {
                         ProfileStatus = id == (int)SystemProfilesEnum.HPSettings ? ProfileStatus.ModuleProfile : ProfileStatus.ProfileFromUserChoice,
@@ -1180,6 +1308,7 @@ namespace Calvalin.SOLDAFEN
                 }
                 profile.id = m_nextProfileId++;
                 m_profiles.Add(profile);
+                writeState();
                 return profile.id;
             }
         }
@@ -1197,6 +1326,7 @@ namespace Calvalin.SOLDAFEN
                 if (error == ERROR_SUCCESS)
                 {
                     m_profiles[index] = profile;
+                    writeState();
                 }
                 return error;
             }
@@ -1221,6 +1351,7 @@ namespace Calvalin.SOLDAFEN
                 if (error == ERROR_SUCCESS)
                 {
                     m_profiles.RemoveAll(p => p.id == id);
+                    writeState();
                 }
                 return error;
             }
@@ -1323,6 +1454,7 @@ namespace Calvalin.SOLDAFEN
 
         private void raiseFacilityLock(int error)
         {
+            writeState();
             raise(EventType.FacidilityLock, new FacilityLockEventArgs { ErrorCode = error, SIMLockEnabled = m_pinLockEnabled, PinAttemptsLeft = m_pinTriesLeft });
         }
 
@@ -1348,6 +1480,7 @@ namespace Calvalin.SOLDAFEN
                 {
                     error = wrongCode();
                     raise(EventType.SIMUnlockRetry, new SIMUnlockRetryEventArgs { ErrorCode = error, Pin1Attempts = m_pinTriesLeft, PUK1Attempts = m_pukTriesLeft });
+                    writeState();
                     return error;
                 }
                 if (isPuk)
@@ -1356,6 +1489,7 @@ namespace Calvalin.SOLDAFEN
                     m_pukTriesLeft = PUK_TRIES;
                 }
                 m_pinTriesLeft = PIN_TRIES;
+                writeState();
                 raise(EventType.SIMUnlock, new SIMUnlockEventArgs { Success = true });
                 setLockType(LockType.Unlocked);
                 return ERROR_SUCCESS;
@@ -1442,6 +1576,7 @@ namespace Calvalin.SOLDAFEN
                 int deliveryReference = m_nextDeliveryReference++;
                 int messageReference = m_nextMessageReference;
                 m_nextMessageReference = (m_nextMessageReference + 1) % 256;
+                writeState();
                 string number = (sms.phoneNumber ?? string.Empty).Replace(" ", "");
                 int sendError = ERROR_SUCCESS;
                 if (error != ERROR_SUCCESS || m_network == NO_NETWORK)
@@ -1498,6 +1633,7 @@ namespace Calvalin.SOLDAFEN
                 validityPeriod = m_smsConfig.validityPeriod
             };
             m_simSms.Add(sms);
+            writeState();
             if (m_smsMode != SMSMode.ReceiveToModule)
             {
                 raise(EventType.SMSRecived, new SMSRecivedEventArgs { SMS = sms });
@@ -1523,6 +1659,7 @@ namespace Calvalin.SOLDAFEN
                 sms.index = firstFreeIndex(m_simSms.Select(s => s.index));
                 sms.isOnSIM = true;
                 m_simSms.Add(sms);
+                writeState();
                 return sms.index;
             }
         }
@@ -1536,6 +1673,7 @@ namespace Calvalin.SOLDAFEN
                 {
                     error = ERROR_INVALID_PARAMETER;
                 }
+                writeState();
             }
         }
 
@@ -1578,6 +1716,7 @@ namespace Calvalin.SOLDAFEN
                     }
                     m_phoneBook.RemoveAll(p => p.index == post.index);
                     m_phoneBook.Add(post);
+                    writeState();
                 }
                 return error;
             }
@@ -1590,6 +1729,7 @@ namespace Calvalin.SOLDAFEN
                 if (simStatus() == ERROR_SUCCESS)
                 {
                     m_phoneBook.RemoveAll(p => p.index == post.index);
+                    writeState();
                 }
             }
         }
@@ -1713,10 +1853,13 @@ namespace Calvalin.SOLDAFEN
             }
         }
 
+        /// <summary>
+        /// No serial port stands behind the stand-in: 0 is no port.
+        /// </summary>
         public int GetGPSPort(ref int error)
         {
             error = status();
-            return m_gpsPort;
+            return 0;
         }
 
         public GpsSuplConfig GetGpsSuplConfig(ref int error)
@@ -1744,6 +1887,7 @@ namespace Calvalin.SOLDAFEN
                     config.apn = config.apn ?? string.Empty;
                     config.authenticationProtocols = config.authenticationProtocols ?? "00001";
                     m_gpsSuplConfig = config;
+                    writeState();
                 }
                 return error;
             }
@@ -1759,23 +1903,15 @@ namespace Calvalin.SOLDAFEN
         }
 
         /// <summary>
-        /// Stores the auto-sensing configuration; with auto-sensing on, a running GPS takes its
-        /// mode and fix interval.
+        /// Stores the auto-sensing configuration: the mode and fix interval the module takes when
+        /// it starts the GPS by itself. A running GPS keeps its mode.
         /// </summary>
         public void SetGpsAutoSensingConfig(GpsAutoSensingConfig config)
         {
             lock (m_lock)
             {
                 m_gpsAutoSensingConfig = config;
-                if (config.isAutoSensingEnabled && m_gpsState.gpsStatus != GPSStatus.gpsStatusOff && isGpsModeSupported(config.gpsMode) &&
-                    (config.gpsMode != m_gpsState.gpsMode || config.fixInterrval != m_gpsState.fixInterval))
-                {
-                    m_gpsState.gpsMode = config.gpsMode;
-                    m_gpsState.fixInterval = config.fixInterrval;
-                    m_gpsState.gpsAgpsStatus = agpsStatus(config.gpsMode);
-                    raise(EventType.GPSModeChanged, new GPSModeChangedEventArgs { Mode = config.gpsMode, FixInterval = config.fixInterrval });
-                    raise(EventType.GPSStateChanged, new GPSStateChangedEventArgs { State = m_gpsState });
-                }
+                writeState();
             }
         }
 

@@ -28,8 +28,7 @@ namespace Logic.Tests
         public GpsSettingsTests()
         {
             m_savedFile = File.Exists(m_file) ? File.ReadAllBytes(m_file) : null;
-            m_device = Device.GetDeviceInterface();
-            m_device.Open();
+            m_device = ModemHelper.OpenDevice();
             int error = 0;
             m_savedSuplConfig = m_device.GetGpsSuplConfig(ref error);
             m_savedAutoSensingConfig = m_device.GetGpsAutoSensingConfig(out error);

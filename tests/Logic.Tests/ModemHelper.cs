@@ -1,6 +1,8 @@
 using System;
+using System.IO;
 using System.Threading;
 using Calvalin.SOLDAFEN;
+using Calvalin.SOLDAFEN.Win7Client.RegistryManagement;
 using Xunit;
 
 namespace Logic.Tests
@@ -10,6 +12,14 @@ namespace Logic.Tests
     /// </summary>
     internal static class ModemHelper
     {
+        /// <summary>
+        /// The modem takes what its SIM and core kept at its first Open: the tests start it new.
+        /// </summary>
+        static ModemHelper()
+        {
+            File.Delete(RegistryManager.WMCorePath + "SimulatedModem.txt");
+        }
+
         public static IDevice OpenDevice()
         {
             IDevice device = Device.GetDeviceInterface();
