@@ -22,13 +22,12 @@ namespace GPSUtility
 
         void ApplySuplBtnClick(object sender, RoutedEventArgs e)
         {
-            // The mode is applied before saving; the window stays open when the save fails, so the
-            // user can correct the input.
-            m_gpsManager.Configuration.Execute("ApplyMode");
-
+            // The SUPL config is saved first and the mode applied only when the save passed its
+            // checks; the window stays open when the save fails, so the user can correct the input.
             bool success = m_gpsManager.SaveSuplConfig();
             if (success)
             {
+                m_gpsManager.Configuration.Execute("ApplyMode");
                 this.Close();
             }
         }

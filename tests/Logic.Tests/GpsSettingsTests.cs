@@ -94,6 +94,25 @@ namespace Logic.Tests
             Assert.Throws<SystemException>(() => dataSource.WriteConfiguration(GPSMode.GPS_MODE_STANDALONE, 1, false, false));
         }
 
+        /// <summary>
+        /// First start: the new configuration file holds no mode, so the mode is standalone and LTO
+        /// reaches the device only after its licence was accepted.
+        /// </summary>
+        [Fact]
+        public void NewConfigurationFileStartsStandaloneBeforeLtoLicence()
+        {
+            File.Delete(m_file);
+            GPSManager manager = (GPSManager)FormatterServices.GetUninitializedObject(typeof(GPSManager));
+            manager.GpsSupport = Support(false, true, false);
+            GpsConfigObject configuration = new GpsConfigObject();
+            configuration.Init(m_device, null, manager, new SuplConfig(configuration));
+
+            int error = 0;
+            Assert.Equal(GPSMode.GPS_MODE_STANDALONE, configuration.SelectedGpsMode);
+            Assert.False(configuration.HasAcceptedLicense);
+            Assert.Equal(GPSMode.GPS_MODE_STANDALONE, m_device.GetGpsAutoSensingConfig(out error).gpsMode);
+        }
+
         [Fact]
         public void AppliedAssistedModeReachesFileAndDevice()
         {
@@ -179,6 +198,23 @@ namespace Logic.Tests
             Assert.True(new GpsConfigurationXmlDataSource().ReadConfiguration().StartGpsAtStartup);
             Assert.True(m_device.GetGpsAutoSensingConfig(out error).isAutoSensingEnabled);
             Assert.False(configuration.HasStartUpTabChanged);
+        }
+
+        /// <summary>
+        /// Assisted settings after a restart: the device's SUPL config, read as GPSManager.initState
+        /// reads it, gives "Automatic SLP address" back when its SLP address is empty.
+        /// </summary>
+        [Fact]
+        public void AssistedSettingsReadAutomaticSlpAddressBackFromDevice()
+        {
+            GpsConfigObject configuration = InitConfiguration(Support(true, false, false), GPSMode.GPS_MODE_STANDALONE, 1);
+            m_device.SetGpsSuplConfig(new GpsSuplConfig { enableSupl = true, slpAddress = string.Empty, apn = "internet" });
+            SuplConfig suplConfig = new SuplConfig(configuration);
+
+            int error = 0;
+            suplConfig.SetGpsSuplConfigStruct(m_device.GetGpsSuplConfig(ref error));
+
+            Assert.True(suplConfig.IsSlpAddressAutoConfig);
         }
 
         [Fact]

@@ -42,9 +42,10 @@ namespace Logic.DataSource
                 var config = from p in xmlDoc.Elements(CONFIG_XML_POST_NAME)
                              select new GpsConfigData()
                              {
-                                 // Missing values default to GPS_Device mode, fix interval -1, no
-                                 // autostart and licence not accepted.
-                                 SelectedGpsMode = p.Element("SelectedGpsMode") != null ? (GPSMode)Int32.Parse(p.Element("SelectedGpsMode").Value) : GPSMode.GPS_Device,
+                                 // Missing values default to standalone mode (the mode tab's default, so
+                                 // LTO waits for its licence), fix interval -1, no autostart and licence
+                                 // not accepted.
+                                 SelectedGpsMode = p.Element("SelectedGpsMode") != null ? (GPSMode)Int32.Parse(p.Element("SelectedGpsMode").Value) : GPSMode.GPS_MODE_STANDALONE,
                                  GpsFixInterval = p.Element("GpsFixInterval") != null ? Int32.Parse(p.Element("GpsFixInterval").Value) : -1,
                                  StartGpsAtStartup = p.Element("StartGpsAtStartup") != null ? Boolean.Parse(p.Element("StartGpsAtStartup").Value) : false,
                                  HasAcceptedLicense = p.Element("HasAcceptedLicense") != null ? Boolean.Parse(p.Element("HasAcceptedLicense").Value) : false

@@ -282,6 +282,8 @@ namespace Logic.Objects
                 m_authMsCHAP = config.authenticationProtocols[1] == '1';
                 m_authMsCHAPv2 = config.authenticationProtocols[0] == '1';
             }
+            // An empty SLP address in the device's config means the address is set automatically.
+            m_isSlpAddressAutoConfig = config.slpAddress == string.Empty;
 
             // Every public property's change is raised, because a struct swap can change any of
             // them.
