@@ -622,6 +622,9 @@ namespace Logic.Common
                 RegistryKey dotNetSetup = Registry.LocalMachine.OpenSubKey("SOFTWARE\\Microsoft\\NET Framework Setup\\NDP");
                 if (dotNetSetup != null)
                 {
+                    /* .NET Framework 4 (net48, which these programs are built for) holds what 3.5 SP1 gives */
+                    found = dotNetSetup.OpenSubKey("v4") != null;
+
                     /* Get all installed .NET versions */
                     string[] versions = dotNetSetup.GetSubKeyNames();
 

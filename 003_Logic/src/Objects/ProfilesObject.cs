@@ -151,8 +151,8 @@ namespace Logic.Objects
                     return true;
                 // Manual mode with a custom current profile is unchanged only when the chosen row
                 // holds the current ID. An index equal to Count is how updateProfileLists reports
-                // "current not found", hence the bound check. A negative index would throw here.
-                if ((ManualSelectedProfileIndex < CustomProfileList.Count) && CurrentProfile.ID != ((int)SystemProfilesEnum.HPSettings) &&
+                // "current not found", and -1 is "nothing chosen", hence the bound checks.
+                if ((ManualSelectedProfileIndex >= 0) && (ManualSelectedProfileIndex < CustomProfileList.Count) && CurrentProfile.ID != ((int)SystemProfilesEnum.HPSettings) &&
                    (CustomProfileList[ManualSelectedProfileIndex].ID == CurrentProfile.ID))
                     return false;
                 return true;
@@ -409,7 +409,9 @@ namespace Logic.Objects
             }
             // The list is re-sorted by name in place with Clear and Add, so bindings keep the same
             // collection instance. The returned index is after sorting, and it is -1 when a failed
-            // new profile was removed by CancelProfile.
+            // new profile was removed by CancelProfile. Clear sets the "profile in use" list bound
+            // to ManualSelectedProfileIndex to -1, so the profile chosen there is chosen again.
+            CustomProfile manualProfile = CustomProfileList.ElementAtOrDefault(ManualSelectedProfileIndex);
             List<CustomProfile> profileList = CustomProfileList.OrderBy(p => p.ProfileName).ToList();
 
             CustomProfileList.Clear();
@@ -417,6 +419,7 @@ namespace Logic.Objects
             {
                 CustomProfileList.Add(profile);
             }
+            ManualSelectedProfileIndex = CustomProfileList.IndexOf(manualProfile);
 
             return CustomProfileList.IndexOf(customProfile);
         }
