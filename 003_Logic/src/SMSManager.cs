@@ -3762,6 +3762,7 @@ namespace Logic
 
         public void CloseNewSMSDialog()
         {
+            SelectedTab = (int)SMSGuiTabs.Messages;
             ShowNewSms = false;
             OnPropertyChanged("ShowNewSms");
         }

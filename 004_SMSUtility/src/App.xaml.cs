@@ -61,7 +61,7 @@ namespace SMSUtility
 			{
 				SoldafenDbg.Logg(Severity.INFO, Block.SYSTEM, "SMSUtility.Main", "SMSUtility already Started");
 				IsProcessOwnerProcessUser();
-				IntPtr p = runningProcesses[0].MainWindowHandle;
+				IntPtr p = Array.Find(runningProcesses, r => r.Id != Process.GetCurrentProcess().Id).MainWindowHandle;
 				Calls.ShowWindow(p, 1);
 				Calls.SetForegroundWindow(p);
 			}

@@ -180,5 +180,28 @@ namespace Logic.Tests
                 SMSManager.SimICCID = iccid;
             }
         }
+
+        [Fact]
+        public void CancelledGroupEditLeavesTheReceiversPickedForANewMessage()
+        {
+            ContactGroupObject friends = ContactGroupsDataSource.GetGroupsOnDisk().First();
+            friends.Contacts.Add(new ContactGroupPost { PhoneBookPostID = 1, UseHomeNumber = true });
+            ContactGroupsDataSource.UpdateGroup(friends);
+            PhoneBookPostObject anna = new PhoneBookPostObject { ID = 1, Name = "Anna", MobileNumber = "0701", HomeNumber = "0803" };
+            PhoneBookPostObject bo = new PhoneBookPostObject { ID = 2, Name = "Bo", WorkNumber = "0802" };
+            ContactGroups groups = ContactGroups.Instance();
+            groups.SetPhoneBook(new ObservableCollection<PhoneBookPostObject> { anna, bo });
+            // Picked in the new message's phone book, whose check boxes set these flags. SaveEdit
+            // shows a MessageBox, which does not load here; it puts the flags back the same way.
+            anna.MobileNumberIsSelected = true;
+
+            ContactGroupObject linked = groups.Groups.First();
+            linked.StartEdit();
+            Assert.True(anna.HomeNumberIsSelected && !anna.MobileNumberIsSelected);
+            bo.WorkNumberIsSelected = true;
+            linked.StartEdit();
+            linked.CancelEdit();
+            Assert.True(anna.MobileNumberIsSelected && !anna.HomeNumberIsSelected && !bo.WorkNumberIsSelected);
+        }
     }
 }

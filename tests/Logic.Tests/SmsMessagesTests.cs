@@ -199,6 +199,18 @@ namespace Logic.Tests
         }
 
         [Fact]
+        public void DeliveryReportFindsTheSentMessageWhoseReceiverGotTheReference()
+        {
+            // As SMSManager looks up a delivery report; receivers never sent keep reference 0.
+            SMSObject sent = Received("Anna", new DateTime(2020, 1, 1), SMSStatus.Sent);
+            SMSObject received = Received("Bo", new DateTime(2020, 1, 2), SMSStatus.Inbox);
+            SMSObject draft = Received("Cleo", new DateTime(2020, 1, 3), SMSStatus.OutboxFailed);
+            SMSList list = new SMSList(new List<SMSObject> { sent, received, draft });
+
+            Assert.Same(sent, list.Find(0));
+        }
+
+        [Fact]
         public void SimSyncTakesANewMessageInTheSlotOfAnOldOneForNew()
         {
             // A received message keeps the SIM slot it was taken from; later another message

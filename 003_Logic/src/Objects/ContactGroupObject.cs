@@ -44,6 +44,12 @@ namespace Logic.Objects
 
         private String m_originalName;
 
+        /// <summary>
+        /// The new-message picker's selection flags, which the edit borrows on the same shared
+        /// phonebook objects; kept from StartEdit until the edit is saved or cancelled.
+        /// </summary>
+        private List<KeyValuePair<PhoneBookPostObject, bool[]>> m_pickerSelection;
+
         private ObservableCollection<PhoneBookPostObject> m_contacts;
 
         public SmsMessage Message
@@ -83,11 +89,18 @@ namespace Logic.Objects
                 OnPropertyChanged("Name");
             }
             IsEditing = false;
+            RestorePickerSelection();
         }
 
         public void StartEdit() 
         {
             m_originalName = Name;
+            // A second Edit while editing keeps the selection taken by the first.
+            if (m_pickerSelection == null)
+            {
+                m_pickerSelection = PhoneBook.Select(p => new KeyValuePair<PhoneBookPostObject, bool[]>(p,
+                    new[] { p.HomeNumberIsSelected, p.MobileNumberIsSelected, p.OtherNumberIsSelected, p.WorkNumberIsSelected })).ToList();
+            }
 
             // The phonebook objects are shared by all groups, so every selection flag is cleared
             // first. This stops flags left over from another group's edit from leaking into this
@@ -148,25 +161,34 @@ namespace Logic.Objects
                     cgpost.UseWorkNumber = phoneBookContact.WorkNumberIsSelected;
                     
                     Contacts.Add(cgpost);
-
-                    // Flags are reset after copying so the shared contact carries no selection
-                    // into the next group that is edited.
-                    phoneBookContact.HomeNumberIsSelected = false;
-                    phoneBookContact.MobileNumberIsSelected = false;
-                    phoneBookContact.OtherNumberIsSelected = false;
-                    phoneBookContact.WorkNumberIsSelected = false;
                 }
 
                 // Runs for every contact, including ones just removed, so each contact's group
                 // membership is refreshed.
                 phoneBookContact.UpdateIsInGroups();
             }
+            // The shared contacts get back the picker's selection, not this group's.
+            RestorePickerSelection();
             // Saved to disk before leaving edit mode.
             ContactGroupsDataSource.UpdateGroup(this);
 
             IsEditing = false;
 
             OnPropertyChanged("Name");
+        }
+
+        private void RestorePickerSelection()
+        {
+            if (m_pickerSelection == null)
+                return;
+            foreach (var item in m_pickerSelection)
+            {
+                item.Key.HomeNumberIsSelected = item.Value[0];
+                item.Key.MobileNumberIsSelected = item.Value[1];
+                item.Key.OtherNumberIsSelected = item.Value[2];
+                item.Key.WorkNumberIsSelected = item.Value[3];
+            }
+            m_pickerSelection = null;
         }
 
         public event PropertyChangedEventHandler PropertyChanged;

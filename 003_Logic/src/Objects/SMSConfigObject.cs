@@ -53,8 +53,10 @@ namespace Logic.Objects
         /// These data-path fields are static so the static CustomSmsXmlFile and
         /// UseDefaultSmsXmlFile can read them. m_SmsDataPath holds the applied path and
         /// m_SmsDataPathGui the path being edited; HasSmsDataPathChanged compares the two.
+        /// m_UseCustomDataPath is the box being edited and m_UseCustomDataPathApplied the applied one.
         /// </summary>
         private static bool m_UseCustomDataPath;
+        private static bool m_UseCustomDataPathApplied;
         private static string m_SmsDataPath;
         private static string m_SmsDataPathGui;
         private bool m_UseCustomSound;
@@ -320,10 +322,11 @@ namespace Logic.Objects
         /// </summary>
         private void ApplyConfigTabSettings()
         {
-            // The edit path is compared with the applied one before it becomes the applied path,
-            // so a changed folder reloads the message list from the new folder.
-            bool pathHasChanged = this.HasSmsDataPathChanged;
+            // The edit path and box are compared with the applied ones before they become the
+            // applied ones, so a changed folder or box reloads the message list from the new file.
+            bool pathHasChanged = this.HasSmsDataPathChanged || this.UseCustomDataPath != m_UseCustomDataPathApplied;
             m_SmsDataPath = this.SmsDataPath;
+            m_UseCustomDataPathApplied = this.UseCustomDataPath;
             if (pathHasChanged)
             {
                 SMSManager manager = SMSManager.Instance();
@@ -523,9 +526,10 @@ namespace Logic.Objects
                 this.MaxConcatenated = obj2.MaxConcatenated;
             }
             this.UseCustomDataPath = obj2.UseCustomDataPath;
-            // The loaded path becomes both the applied path and the edit path, so no path change
+            // The loaded path and box become both the applied and the edit ones, so no path change
             // is reported right after loading.
             m_SmsDataPath = obj2.SmsDataPath;
+            m_UseCustomDataPathApplied = obj2.UseCustomDataPath;
             this.SmsDataPath = m_SmsDataPath;
             int status = 0;
             SMSConfig config = this.m_wmCore.GetSMSConfig(out status);
@@ -1067,14 +1071,14 @@ namespace Logic.Objects
         }
 
         /// <summary>
-        /// True unless a custom data path is enabled. Being static, it reflects the last value set
-        /// through any instance.
+        /// True unless a custom data path with a folder has been applied or loaded. Being static,
+        /// it reflects the last value applied through any instance.
         /// </summary>
         public static bool UseDefaultSmsXmlFile
         {
             get
             {
-                return !m_UseCustomDataPath;
+                return !m_UseCustomDataPathApplied || string.IsNullOrEmpty(m_SmsDataPath);
             }
         }
 

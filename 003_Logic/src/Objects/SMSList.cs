@@ -111,8 +111,8 @@ namespace Logic.Objects
         }
 
         /// <summary>
-        /// The message with a receiver that has this message reference. The reference is only
-        /// 0-255, so the newest such message is returned.
+        /// The message with a sent receiver that has this message reference (other receivers keep
+        /// the default 0). The reference is only 0-255, so the newest such message is returned.
         /// </summary>
         public SMSObject Find(int messageReference)
         {

@@ -99,7 +99,7 @@ namespace Logic.Objects
         {
             foreach (SMSReciverObject reciver in TheRecivers)
             {
-                if (reciver.MessageReference == messageReference)
+                if (reciver.MessageReference == messageReference && reciver.SMSStatus == SMSStatus.Sent)
                 {
                     return reciver;
                 }
