@@ -320,6 +320,7 @@ namespace Logic
         OnPropertyChanged("GpsSupport");
         OnPropertyChanged("IsGpsSupported");
         OnPropertyChanged("IsSuplSupported");
+        OnPropertyChanged("IsGpsFoundButUnsupported");
         OnPropertyChanged("IsLtoSupported");
         OnPropertyChanged("ChoseStandaloneOrAssisted");
         OnPropertyChanged("IsSingleShotSupported");

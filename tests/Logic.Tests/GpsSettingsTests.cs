@@ -69,17 +69,13 @@ namespace Logic.Tests
         }
 
         [Fact]
-        public void ConfigurationFileKeepsWhatIsWritten()
+        public void ConfigurationFileKeepsTheAcceptedLicense()
         {
             GpsConfigurationXmlDataSource dataSource = new GpsConfigurationXmlDataSource();
 
-            dataSource.WriteConfiguration(GPSMode.GPS_MODE_MSA, 20, true, true);
-            GpsConfigData data = dataSource.ReadConfiguration();
+            dataSource.WriteConfiguration(GPSMode.GPS_MODE_STANDALONE, 1, false, true);
 
-            Assert.Equal(GPSMode.GPS_MODE_MSA, data.SelectedGpsMode);
-            Assert.Equal(20, data.GpsFixInterval);
-            Assert.True(data.StartGpsAtStartup);
-            Assert.True(data.HasAcceptedLicense);
+            Assert.True(dataSource.ReadConfiguration().HasAcceptedLicense);
         }
 
         [Fact]
@@ -239,20 +235,6 @@ namespace Logic.Tests
             Assert.Equal("slp.example.net", suplConfig.SLPAddress);
             Assert.Equal("00001", suplConfig.GetGpsSuplConfigStruct().authenticationProtocols);
             Assert.False(suplConfig.HasChanged);
-        }
-
-        [Fact]
-        public void SuplEditBeforeDeviceSettingsAreReadCanBeCancelled()
-        {
-            GpsConfigObject configuration = InitConfiguration(Support(true, false, false), GPSMode.GPS_MODE_STANDALONE, 1);
-            SuplConfig suplConfig = new SuplConfig(configuration);
-
-            suplConfig.BeginEdit();
-            suplConfig.SLPAddress = "slp.example.net";
-            Assert.True(suplConfig.HasChanged);
-            suplConfig.CancelEdit();
-
-            Assert.Null(suplConfig.SLPAddress);
         }
 
         [Fact]

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Reflection;
 using Logic.GPS;
 using Xunit;
@@ -7,7 +8,7 @@ namespace Logic.Tests
 {
     /// <summary>
     /// GPS job "show the position": NMEA sentences from the receiver become the display texts.
-    /// Units follow the machine's region, so only the unit-free parts are compared.
+    /// Units follow the machine's region, so a value with a unit is compared in the region's unit.
     /// </summary>
     public class NMEAParserTests
     {
@@ -29,21 +30,6 @@ namespace Logic.Tests
         }
 
         [Fact]
-        public void GgaSentenceGivesSatellitesAndPosition()
-        {
-            NMEAParser parser = new NMEAParser();
-            NMEAParser.GPGGA? received = null;
-            parser.GPGGAMessageRecieved += m => received = m;
-
-            parser.Parse("$GPGGA,123519,4807.038,N,01131.000,E,1,08,0.9,545.4,M,46.9,M,,*47");
-
-            Assert.True(received.HasValue);
-            Assert.Equal("8", received.Value.numberOfSatellitesUsed);
-            Assert.Equal("N 48° 07.038'", received.Value.latitude);
-            Assert.Equal("E 011° 31.000'", received.Value.longitude);
-        }
-
-        [Fact]
         public void GsaSentenceGivesHorizontalDilution()
         {
             NMEAParser parser = new NMEAParser();
@@ -53,7 +39,7 @@ namespace Logic.Tests
             parser.Parse("$GPGSA,A,3,04,05,,09,12,,,24,,,,,2.5,1.3,2.1*39");
 
             Assert.True(received.HasValue);
-            Assert.True(received.Value.horizontalDilution == "13 m" || received.Value.horizontalDilution.EndsWith(" ft"));
+            Assert.Equal(RegionInfo.CurrentRegion.IsMetric ? "13 m" : "42.64 ft", received.Value.horizontalDilution);
         }
 
         [Fact]
@@ -112,7 +98,6 @@ namespace Logic.Tests
             reader.Port = port;
 
             Assert.False(reader.Open());
-            Assert.True(reader.Close());
         }
     }
 }

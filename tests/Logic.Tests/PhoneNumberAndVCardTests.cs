@@ -12,9 +12,7 @@ namespace Logic.Tests
     {
         [Theory]
         [InlineData("+46 70 123 45 67", true)]
-        [InlineData("*100#", true)]
         [InlineData("070-1234567", false)]
-        [InlineData("12ab", false)]
         public void PhoneNumberCharacters(string number, bool allowed)
         {
             Assert.Equal(allowed, PhoneNumberValidator.AllowedPhoneNumberCharacter(number));

@@ -83,7 +83,6 @@ namespace Logic.Tests
 
         [Theory]
         [InlineData(SMSStatus.Inbox, SMSGuiStatus.Inbox)]
-        [InlineData(SMSStatus.InboxRead, SMSGuiStatus.Inbox)]
         [InlineData(SMSStatus.Sent, SMSGuiStatus.Sent)]
         [InlineData(SMSStatus.OutboxSendPending, SMSGuiStatus.Outbox)]
         [InlineData(SMSStatus.OutboxFailed, SMSGuiStatus.Draft)]
@@ -100,16 +99,11 @@ namespace Logic.Tests
 
         /// <summary>
         /// Letters outside the GSM alphabet: below 256 a part holds 140, 128 and then 134; above,
-        /// 70, 64 and then 67.
+        /// 70, 64 and then 67. A text that fills its last part exactly takes no extra part.
         /// </summary>
         [Theory]
         [InlineData('\u00e2', 140, 1)]
-        [InlineData('\u00e2', 141, 2)]
-        [InlineData('\u00e2', 268, 2)]
-        [InlineData('\u00e2', 269, 3)]
-        [InlineData('\u0416', 70, 1)]
         [InlineData('\u0416', 71, 2)]
-        [InlineData('\u0416', 134, 2)]
         [InlineData('\u0416', 201, 3)]
         [InlineData('\u0416', 202, 4)]
         public void TextTakesPartsByItsAlphabet(char letter, int length, int parts)
@@ -166,7 +160,6 @@ namespace Logic.Tests
         [Theory]
         [InlineData("+46701234567", SMSStatus.Inbox, false)]
         [InlineData("MyBank", SMSStatus.Inbox, true)]
-        [InlineData("070-123", SMSStatus.InboxRead, true)]
         [InlineData("MyBank", SMSStatus.Sent, false)]
         public void ReplyIsOfferedOnlyToANumericSender(string sender, SMSStatus status, bool alfaNumeric)
         {

@@ -3,7 +3,6 @@ using System.IO;
 using Logic.Common;
 using Logic.DataSource;
 using Logic.Enums;
-using Logic.Lang;
 using Xunit;
 
 namespace Logic.Tests
@@ -35,32 +34,14 @@ namespace Logic.Tests
         }
 
         [Fact]
-        public void LanguageChosenIsTheOneReadAtTheNextStart()
-        {
-            WMMessage message = WMMessage.Instance();
-            SupportedLanguages current = message.GetCurrentLanguage();
-            SupportedLanguages other = current == SupportedLanguages.English ? SupportedLanguages.German : SupportedLanguages.English;
-            try
-            {
-                message.SetLanguage(other);
-
-                Assert.Equal(other, WMConfigurationXmlDataSource.GetLanguage());
-            }
-            finally
-            {
-                message.SetLanguage(current);
-            }
-        }
-
-        [Fact]
         public void LastOperatorIsKeptBesideTheLanguage()
         {
-            WMConfigurationXmlDataSource.SetLanguage(SupportedLanguages.Swedish);
+            WMConfigurationXmlDataSource.SetLanguage(SupportedLanguages.English);
             WMConfigurationXmlDataSource.SetLastMccAndMnc("24001");
             WMConfigurationXmlDataSource.SetLastMccAndMnc("310030");
 
             Assert.Equal("310030", WMConfigurationXmlDataSource.GetLastMccAndMnc());
-            Assert.Equal(SupportedLanguages.Swedish, WMConfigurationXmlDataSource.GetLanguage());
+            Assert.Equal(SupportedLanguages.English, WMConfigurationXmlDataSource.GetLanguage());
         }
 
         [Theory]

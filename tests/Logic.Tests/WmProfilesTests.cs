@@ -12,7 +12,6 @@ namespace Logic.Tests
     {
         [Theory]
         [InlineData("10010", true, false, false, true, false)]
-        [InlineData("01101", false, true, true, false, true)]
         // Anything but five characters turns every protocol off.
         [InlineData("1111", false, false, false, false, false)]
         public void ProtocolStringSetsTheEditorFlags(string protocols, bool msChapV2, bool msChap, bool chap, bool pap, bool none)

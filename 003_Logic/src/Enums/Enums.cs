@@ -82,16 +82,12 @@ namespace Logic.Enums
 
     /// <summary>
     /// Stored as an int in WMConfiguration.xml, so existing values must keep their numbers.
-    /// LangNone means that no language has been chosen and the system language is used.
+    /// LangNone means that no language has been chosen; English is then used.
     /// </summary>
     public enum SupportedLanguages
     {
         LangNone,
-        English,
-        German,
-        French,
-        Spanish,
-        Swedish
+        English
     }
 
     /// <summary>

@@ -24,30 +24,16 @@ namespace Logic.Lang
         private const string COMMON_RESOURCE_BASE_NAME = "Logic.Lang.LanguageWM.WMLang";
 
         /// <summary>
-        /// English is the language of the neutral resources, so it is always available. The other
-        /// languages are offered only where a satellite resource set exists for them.
-        /// </summary>
-        private const SupportedLanguages DEFAULT_LANGUAGE = SupportedLanguages.English;
-
-        /// <summary>
-        /// Culture name and display name of each language. The display name is written in the
-        /// language itself, so a user can find his language whatever language is shown.
+        /// Culture name and display name of each language that has texts. English, the language
+        /// of the neutral resources, is the one language so far.
         /// </summary>
         private static readonly Dictionary<SupportedLanguages, string> m_cultureNames = new Dictionary<SupportedLanguages, string>()
         {
-            { SupportedLanguages.English, "en" },
-            { SupportedLanguages.German, "de" },
-            { SupportedLanguages.French, "fr" },
-            { SupportedLanguages.Spanish, "es" },
-            { SupportedLanguages.Swedish, "sv" }
+            { SupportedLanguages.English, "en" }
         };
         private static readonly Dictionary<SupportedLanguages, string> m_displayNames = new Dictionary<SupportedLanguages, string>()
         {
-            { SupportedLanguages.English, "English" },
-            { SupportedLanguages.German, "Deutsch" },
-            { SupportedLanguages.French, "Français" },
-            { SupportedLanguages.Spanish, "Español" },
-            { SupportedLanguages.Swedish, "Svenska" }
+            { SupportedLanguages.English, "English" }
         };
 
         private ResourceManager m_commonResourceManager;
@@ -68,8 +54,7 @@ namespace Logic.Lang
 
         /// <summary>
         /// Starts in the language stored in WMConfiguration.xml. Without a stored language, or
-        /// when the file cannot be read, the system language is used if it is supported and
-        /// English otherwise.
+        /// when the file cannot be read, English is used.
         /// </summary>
         protected Message(Customizations customization)
         {
@@ -85,7 +70,7 @@ namespace Logic.Lang
 
             if (language == SupportedLanguages.LangNone || !m_cultureNames.ContainsKey(language))
             {
-                language = getSystemLanguage();
+                language = SupportedLanguages.English;
             }
             m_language = language;
             m_cultureInfo = new CultureInfo(m_cultureNames[language]);
@@ -126,50 +111,16 @@ namespace Logic.Lang
         }
 
         /// <summary>
-        /// Display name to language, for the language selection. English is always listed; other
-        /// languages only when their translated resources are installed.
+        /// Display name to language, for the language selection.
         /// </summary>
         public Dictionary<string, SupportedLanguages> GetSupportedLanguages()
         {
             Dictionary<string, SupportedLanguages> languages = new Dictionary<string, SupportedLanguages>();
             foreach (KeyValuePair<SupportedLanguages, string> culture in m_cultureNames)
             {
-                if (culture.Key == DEFAULT_LANGUAGE || isLanguageInstalled(culture.Value))
-                {
-                    languages.Add(m_displayNames[culture.Key], culture.Key);
-                }
+                languages.Add(m_displayNames[culture.Key], culture.Key);
             }
             return languages;
-        }
-
-        private SupportedLanguages getSystemLanguage()
-        {
-            string systemCulture = CultureInfo.CurrentUICulture.TwoLetterISOLanguageName;
-            foreach (KeyValuePair<SupportedLanguages, string> culture in m_cultureNames)
-            {
-                if (culture.Value.Equals(systemCulture) &&
-                    (culture.Key == DEFAULT_LANGUAGE || isLanguageInstalled(culture.Value)))
-                {
-                    return culture.Key;
-                }
-            }
-            return DEFAULT_LANGUAGE;
-        }
-
-        /// <summary>
-        /// True when a resource set of exactly this culture exists, without falling back to the
-        /// neutral resources.
-        /// </summary>
-        private bool isLanguageInstalled(string cultureName)
-        {
-            try
-            {
-                return m_commonResourceManager.GetResourceSet(new CultureInfo(cultureName), true, false) != null;
-            }
-            catch
-            {
-                return false;
-            }
         }
 
         #endregion

@@ -37,6 +37,11 @@ namespace Logic.Objects
                 if (m_isEditing != value)
                 {
                     m_isEditing = value;
+                    // Leaving edit mode goes through CancelEdit, which restores the name if an
+                    // edit is still open. The inner IsEditing = false does not recurse, because
+                    // the field is already false.
+                    if (!value)
+                        CancelEdit();
                     OnPropertyChanged("IsEditing");
                 }
             }
@@ -144,6 +149,10 @@ namespace Logic.Objects
                                 MessageBoxIcon.SMS);
                 return;
             }
+
+            // Cleared before IsEditing is set to false below, so no name from an earlier edit
+            // is left behind.
+            m_originalName = null;
 
             // The member list is rebuilt entirely from the selection flags. A contact with no
             // number selected drops out of the group.

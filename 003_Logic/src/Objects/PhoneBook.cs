@@ -6,7 +6,6 @@ using System.Collections.ObjectModel;
 using System.ComponentModel;
 using System.Windows.Data;
 using System.IO;
-using System.Text.RegularExpressions;
 using Logic.DataSource;
 
 namespace Logic.Objects
@@ -161,9 +160,22 @@ namespace Logic.Objects
                 {
                     string line = readText.ReadLine();
                     //file format is csv (Name,Number)
-                    // Only commas outside quotes split, and a field in "..." or '...' loses its
-                    // quotes: "Smith, J","123" gives Smith, J and 123, while O'Brien,123 stays.
-                    string[] arr = Regex.Matches(line, "(?:^|,)\\s*(?:\"(?<f>[^\"]*)\"|'(?<f>[^']*)'|(?<f>[^,]*))").Cast<Match>().Select(m => m.Groups["f"].Value).ToArray();
+                    string[] arr = null;
+                    // Quoted fields: the separator between them is swapped for a placeholder and
+                    // the line, without its outer quotes, splits only there. "Smith, J","123"
+                    // gives Smith, J and 123; O'Brien,123 has no quoted separator and splits at
+                    // its comma.
+                    if(line.Contains('"') || line.Contains("'"))
+                    {
+                        line = line.Replace("\",\"", "#1827#");
+                        line = line.Replace("','", "#1827#");
+                        arr = line.Contains("#1827#") ? line.Trim('"', '\'').Split(new string[] { "#1827#" }, StringSplitOptions.None) : line.Split(new char[] { ',' });
+                        arr[0] = arr[0].Replace("#1827#", ","); 
+                    }
+                    else
+                    {
+                        arr = line.Split(new char[] { ',' });
+                    }
                     
                     // Lines that do not split into exactly two fields are skipped without error.
                     if (arr != null && arr.Length == 2 )

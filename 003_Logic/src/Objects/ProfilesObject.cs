@@ -793,11 +793,7 @@ namespace Logic.Objects
                     // Saved before being added, so it lands after the sort SaveProfile does and
                     // stays at the end until the next sort or reload.
                     this.SaveProfile(p);//Save CurrentProfile
-                    // A profile the device refused keeps ID -1 and is not listed.
-                    if (p.ID != -1)
-                    {
-                        CustomProfileList.Add(p);
-                    }
+                    CustomProfileList.Add(p);
                     SoldafenDbg.Logg(Severity.DebugInfo, Block.BlockApp, "ProfilesObject.UpdateCustomProfilesFromConnectionProfiles", "Found a new Profile that matches the MccAndMnc, adding it to the customprofile list. ID = {0}, Name = {1}, APN = {2}", new object[] { p.ID, p.Name, p.APN });
                 }
             }

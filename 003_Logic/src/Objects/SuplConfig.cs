@@ -71,9 +71,10 @@ namespace Logic.Objects
             get { return m_suplConfig.slpAddress; }
             set
             {
-                // string.Equals also takes a null slpAddress, as in a struct never read from the
-                // device.
-                if (!string.Equals(m_suplConfig.slpAddress, value))
+                // The current value is compared rather than the new one, so a null slpAddress in
+                // the struct throws here; the string fields have to be non-null before anyone
+                // edits them.
+                if (!m_suplConfig.slpAddress.Equals(value))
                 {
                     m_suplConfig.slpAddress = value;
                     OnPropertyChanged("SLPAddress");
@@ -87,7 +88,7 @@ namespace Logic.Objects
             get { return m_suplConfig.userName; }
             set
             {
-                if (!string.Equals(m_suplConfig.userName, value))
+                if (!m_suplConfig.userName.Equals(value))
                 {
                     m_suplConfig.userName = value;
                     OnPropertyChanged("UserName");
@@ -101,7 +102,7 @@ namespace Logic.Objects
             get { return m_suplConfig.password; }
             set
             {
-                if (!string.Equals(m_suplConfig.password, value))
+                if (!m_suplConfig.password.Equals(value))
                 {
                     m_suplConfig.password = value;
                     OnPropertyChanged("Password");
@@ -115,7 +116,7 @@ namespace Logic.Objects
             get { return m_suplConfig.apn; }
             set
             {
-                if (!string.Equals(m_suplConfig.apn, value))
+                if (!m_suplConfig.apn.Equals(value))
                 {
                     m_suplConfig.apn = value;
                     OnPropertyChanged("APN");
@@ -234,10 +235,10 @@ namespace Logic.Objects
                 // cast fails; a property added later needs its own line.
                 if ((bool)originalValues["EnableSupl"] != this.EnableSupl) return true;
                 if ((bool)originalValues["AllowNetworkInitiatedSupl"] != this.AllowNetworkInitiatedSupl) return true;
-                if (!string.Equals((string)originalValues["SLPAddress"], this.SLPAddress)) return true;
-                if (!string.Equals((string)originalValues["UserName"], this.UserName)) return true;
-                if (!string.Equals((string)originalValues["Password"], this.Password)) return true;
-                if (!string.Equals((string)originalValues["APN"], this.APN)) return true;
+                if (!((string)originalValues["SLPAddress"]).Equals(this.SLPAddress)) return true;
+                if (!((string)originalValues["UserName"]).Equals(this.UserName)) return true;
+                if (!((string)originalValues["Password"]).Equals(this.Password)) return true;
+                if (!((string)originalValues["APN"]).Equals(this.APN)) return true;
                 if ((bool)originalValues["IsAutoConfig"] != this.IsAutoConfig) return true;
                 if ((bool)originalValues["AuthNone"] != this.AuthNone) return true;
                 if ((bool)originalValues["AuthPAP"] != this.AuthPAP) return true;
