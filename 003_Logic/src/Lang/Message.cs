@@ -128,22 +128,32 @@ namespace Logic.Lang
         #region Common texts
 
         /// <summary>
-        /// Reads a shared text in the current language; "No Message" when no resources can be
-        /// read at all, as in the subclasses.
+        /// Resolves one resource key to display text in the current culture, which falls back
+        /// to the neutral resources by itself. The English lookup runs only when the first one
+        /// throws, and the placeholder only when both throw. Used by the subclasses with their
+        /// own resources.
         /// </summary>
-        private string getCommonMessage(string messageName)
+        protected string getMessage(ResourceManager resourceManager, string messageName)
         {
             try
             {
-                return m_commonResourceManager.GetString(messageName, m_cultureInfo);
+                return resourceManager.GetString(messageName, m_cultureInfo);
             }
             catch { }
             try
             {
-                return m_commonResourceManager.GetString(messageName, new CultureInfo("en"));
+                return resourceManager.GetString(messageName, new CultureInfo("en"));
             }
             catch { }
             return "No Message";
+        }
+
+        /// <summary>
+        /// Reads a shared text in the current language.
+        /// </summary>
+        private string getCommonMessage(string messageName)
+        {
+            return getMessage(m_commonResourceManager, messageName);
         }
 
         public string Cancel

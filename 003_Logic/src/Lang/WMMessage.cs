@@ -1,4 +1,3 @@
-using System.Globalization;
 using System.Reflection;
 using System.Resources;
 
@@ -41,24 +40,9 @@ namespace Logic.Lang
             return m_instance;
         }
 
-        /// <summary>
-        /// Resolves one resource key to display text in the current culture, which falls back
-        /// to the neutral resources by itself. The English lookup runs only when the first one
-        /// throws, and the placeholder only when both throw.
-        /// </summary>
         private string getMessage(string messageName)
         {
-            try
-            {
-                return m_appResourceManager.GetString(messageName, m_cultureInfo);
-            }
-            catch { }
-            try
-            {
-                return m_appResourceManager.GetString(messageName, new CultureInfo("en"));
-            }
-            catch { }
-            return "No Message";
+            return getMessage(m_appResourceManager, messageName);
         }
 
         #region Common Words
