@@ -94,6 +94,8 @@ namespace Logic.Objects
                 OnPropertyChanged("Name");
             }
             IsEditing = false;
+            // The shared contacts get back the picker's selection, not this group's. SaveEdit
+            // comes here too, through the IsEditing setter.
             RestorePickerSelection();
         }
 
@@ -176,8 +178,6 @@ namespace Logic.Objects
                 // membership is refreshed.
                 phoneBookContact.UpdateIsInGroups();
             }
-            // The shared contacts get back the picker's selection, not this group's.
-            RestorePickerSelection();
             // Saved to disk before leaving edit mode.
             ContactGroupsDataSource.UpdateGroup(this);
 
