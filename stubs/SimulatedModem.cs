@@ -96,13 +96,13 @@ namespace Calvalin.SOLDAFEN
         /// radio, connection and network settings, frequency bands, GPS configs, reference
         /// counters) keep across starts, in the state file.
         /// </summary>
-        private static readonly string[] m_keptFields =
+        private static readonly FieldInfo[] m_keptFields = new[]
         {
             nameof(m_pin), nameof(m_puk), nameof(m_pinTriesLeft), nameof(m_pukTriesLeft), nameof(m_pinLockEnabled), nameof(m_simSms), nameof(m_phoneBook),
             nameof(m_profiles), nameof(m_nextProfileId), nameof(m_currentProfileId), nameof(m_autoRadioOn), nameof(m_sleepRadioOn), nameof(m_radioMode),
             nameof(m_autoConnect), nameof(m_autoConnectAfterSleep), nameof(m_plmnSelectionMode), nameof(m_manualNetwork), nameof(m_frequencyBands),
             nameof(m_gpsSuplConfig), nameof(m_gpsAutoSensingConfig), nameof(m_nextDeliveryReference), nameof(m_nextMessageReference)
-        };
+        }.Select(name => typeof(SimulatedModem).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance)).ToArray();
 
         // Identity
         private string m_imei = "350000000000001";
@@ -291,17 +291,16 @@ namespace Calvalin.SOLDAFEN
                     return;
                 }
                 ILookup<string, string> lines = File.ReadAllLines(path).Select(l => l.Split(new[] { '=' }, 2)).Where(p => p.Length == 2).ToLookup(p => p[0], p => p[1]);
-                foreach (string name in m_keptFields.Where(n => lines.Contains(n)))
+                foreach (FieldInfo field in m_keptFields.Where(f => lines.Contains(f.Name)))
                 {
-                    FieldInfo field = typeof(SimulatedModem).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance);
                     IList list = field.GetValue(this) as IList;
                     if (list == null)
                     {
-                        field.SetValue(this, fromText(field.FieldType, lines[name].Last()));
+                        field.SetValue(this, fromText(field.FieldType, lines[field.Name].Last()));
                         continue;
                     }
                     list.Clear();
-                    foreach (string text in lines[name])
+                    foreach (string text in lines[field.Name])
                     {
                         list.Add(fromText(field.FieldType.GetGenericArguments()[0], text));
                     }
@@ -325,10 +324,10 @@ namespace Calvalin.SOLDAFEN
                 try
                 {
                     List<string> lines = new List<string>();
-                    foreach (string name in m_keptFields)
+                    foreach (FieldInfo field in m_keptFields)
                     {
-                        object value = typeof(SimulatedModem).GetField(name, BindingFlags.NonPublic | BindingFlags.Instance).GetValue(this);
-                        lines.AddRange(((value as IList) ?? new[] { value }).Cast<object>().Select(item => name + "=" + toText(item)));
+                        object value = field.GetValue(this);
+                        lines.AddRange(((value as IList) ?? new[] { value }).Cast<object>().Select(item => field.Name + "=" + toText(item)));
                     }
                     File.WriteAllLines(path, lines.ToArray());
                 }
