@@ -44,6 +44,7 @@ namespace WirelessManager.UserControls
             SimChangeNewPin.Password = string.Empty;
             SimChangeNewPinTest.Password = string.Empty;
             ChangePinCleanButton.IsEnabled = false;
+            ChangePinOkButton.IsEnabled = false;
             // Cancel also returns the lock status to Valid.
             m_wmManager.SIM.SimLockStatus = SimLockStatus.Valid;
 
