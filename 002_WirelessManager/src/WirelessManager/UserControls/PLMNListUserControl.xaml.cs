@@ -38,7 +38,7 @@ namespace WirelessManager.UserControls
             }
             // Starts the animation if a list update was already running when the control was
             // created.
-            if (m_wmManager.Connection.NetworkSelection.IsUpdatingNetworkList)
+            if (m_wmManager.Connection.NetworkSelection != null && m_wmManager.Connection.NetworkSelection.IsUpdatingNetworkList)
             {
                 m_initAnimation.Begin();
                 m_isInitAnimationOn = true;
