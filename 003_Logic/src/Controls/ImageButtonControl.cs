@@ -177,7 +177,7 @@ namespace Logic.Controls
 
         public static readonly DependencyProperty ImageWidthProperty =
             DependencyProperty.Register("ImageWidth", typeof(double), typeof(ImageButtonControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(double)));
 
         public double ImageHeight
         {
@@ -187,7 +187,7 @@ namespace Logic.Controls
 
         public static readonly DependencyProperty ImageHeightProperty =
             DependencyProperty.Register("ImageHeight", typeof(double), typeof(ImageButtonControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(double)));
 
         public Thickness ImageMargin
         {
@@ -197,7 +197,7 @@ namespace Logic.Controls
 
         public static readonly DependencyProperty ImageMarginProperty =
             DependencyProperty.Register("ImageMargin", typeof(Thickness), typeof(ImageButtonControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(Thickness)));
 
         public bool ImageSnapsToDevicePixels
         {
@@ -207,7 +207,7 @@ namespace Logic.Controls
 
         public static readonly DependencyProperty ImageSnapsToDevicePixelsProperty =
             DependencyProperty.Register("ImageSnapsToDevicePixels", typeof(bool), typeof(ImageButtonControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(bool)));
 
         public Thickness TextMargin
         {
@@ -217,7 +217,7 @@ namespace Logic.Controls
 
         public static readonly DependencyProperty TextMarginProperty =
             DependencyProperty.Register("TextMargin", typeof(Thickness), typeof(ImageButtonControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(Thickness)));
 
         public Brush TextForeground
         {
@@ -237,7 +237,7 @@ namespace Logic.Controls
 
         public static readonly DependencyProperty TextFontSizeProperty =
             DependencyProperty.Register("TextFontSize", typeof(double), typeof(ImageButtonControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(double)));
 
         public FontFamily TextFontFamily
         {
@@ -257,7 +257,7 @@ namespace Logic.Controls
 
         public static readonly DependencyProperty TextFontWeightProperty =
             DependencyProperty.Register("TextFontWeight", typeof(FontWeight), typeof(ImageButtonControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(FontWeight)));
 
         public Orientation StackPanelOrientation
         {
@@ -267,7 +267,7 @@ namespace Logic.Controls
 
         public static readonly DependencyProperty StackPanelOrientationProperty =
             DependencyProperty.Register("StackPanelOrientation", typeof(Orientation), typeof(ImageButtonControl),
-            new UIPropertyMetadata(null));
+            new UIPropertyMetadata(default(Orientation)));
         #endregion DependencyProperties
     }
 }
