@@ -185,7 +185,7 @@ namespace Logic.Controls
                             {
                                 selectionStartPosition++;
                                 // Stops the scan at the end of the 15-character form.
-                                if (selectionStartPosition > cIpAddressStyle.Length)
+                                if (selectionStartPosition >= cIpAddressStyle.Length)
                                 {
                                     break;
                                     // This snippet makes sure that that the execution is not leaking out of the loop.
@@ -218,7 +218,7 @@ namespace Logic.Controls
             bool validAddress = false;
 
             // A block that already holds three digits takes no more input.
-            if (SpaceInCurrentBlock(currentPositon))
+            if (SpaceInCurrentBlock(currentPositon) && e.Text.All(char.IsDigit))
             {
                 updatedIpAddress = GetUpdatedIPAddress(e.Text, currentPositon);
                 validAddress = IsValid(updatedIpAddress);
