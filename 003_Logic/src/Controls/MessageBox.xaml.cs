@@ -158,7 +158,7 @@ namespace Logic.Controls
         }
 
         /// <summary>
-        /// Returns the typed text. Only No clears it to empty.
+        /// Returns the typed text. Any close other than Yes clears it to empty.
         /// </summary>
         public static string ShowPinRequest(string text, string header)
         {
@@ -305,8 +305,8 @@ namespace Logic.Controls
             // The PIN dialog is always shown with Yes and No only.
             if (showPinRequest)
             {
-                // If cancel button is clicked the textbox must be empty
-                if (messageBox.Result == MessageBoxResult.No)
+                // Unless Yes is clicked the textbox must be empty
+                if (messageBox.Result != MessageBoxResult.Yes)
                 {
                     helper.Pin = string.Empty;
                 }
