@@ -24,6 +24,8 @@ namespace Logic.Controls
         private SoldafenRegularExpressions regEx = new SoldafenRegularExpressions();
 
         private RegExpressionSelection selectedRegExpression;
+
+        private string lastValidText;
         #endregion
 
         #region Properties
@@ -87,10 +89,11 @@ namespace Logic.Controls
           // text until SelectedRegExpression or RegularExpression sets one.
           if (regularExpression != null && regularExpression != "" && !ValidateText(this.Text))
           {
-              // Only the first change is undone: the text added at its offset is cut out again.
+              // The last accepted text is restored. Until some text has been accepted, only the
+              // first change is undone: the text added at its offset is cut out again.
               // Setting Text raises this handler once more, and the reduced text is tested in
               // turn.
-              string newText = this.Text.Remove(
+              string newText = lastValidText ?? this.Text.Remove(
                                e.Changes.First().Offset, 
                                e.Changes.First().AddedLength);
               
@@ -98,6 +101,10 @@ namespace Logic.Controls
               // Replacing Text moves the caret, so it is put at the end rather than back at the
               // point of the edit.
               SelectionStart = Text.Length;
+          }
+          else
+          {
+              lastValidText = this.Text;
           }
         }
 
