@@ -14,6 +14,7 @@ using System.Windows.Controls;
 using System.Xml.Linq;
 using System.Drawing;
 using System.Collections.Generic;
+using System.Runtime.InteropServices;
 
 namespace Logic.Customization
 {
@@ -66,6 +67,9 @@ namespace Logic.Customization
 
         // Indicates that the generic customization has been updated one time
         private bool m_haveUpdatedGenericCustOnce;
+
+        [DllImport("gdi32.dll")]
+        private static extern bool DeleteObject(IntPtr hObject);
 
         protected Customization()
         {
@@ -338,8 +342,13 @@ namespace Logic.Customization
                             }
                             else
                             {
+                                if (property.PropertyType == typeof(Icon))
+                                {
+                                    imageStream.Seek(0, SeekOrigin.Begin);
+                                    cust_value = new Icon(imageStream);
+                                }
                                 // Is the image an .ico file?
-                                if (ImageNames[property.Name].EndsWith(".ico"))
+                                else if (ImageNames[property.Name].EndsWith(".ico"))
                                 {
                                     // FromStream has moved the position past the start, and
                                     // BitmapFrame must read the icon from its first byte.
@@ -353,9 +362,18 @@ namespace Logic.Customization
                                     // Non-icon images are converted through a GDI HBITMAP into a
                                     // WPF BitmapSource. The cast requires FromStream to have
                                     // produced a Bitmap.
-                                    cust_value =
-                                        Imaging.CreateBitmapSourceFromHBitmap(((System.Drawing.Bitmap)img).GetHbitmap(), IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                    IntPtr hBitmap = ((System.Drawing.Bitmap)img).GetHbitmap();
+                                    try
+                                    {
+                                        cust_value =
+                                            Imaging.CreateBitmapSourceFromHBitmap(hBitmap, IntPtr.Zero, Int32Rect.Empty, BitmapSizeOptions.FromEmptyOptions());
+                                    }
+                                    finally
+                                    {
+                                        DeleteObject(hBitmap);
+                                    }
                                 }
+                                img.Dispose();
                             }
 
                             OnPropertyChanged(property.DisplayName);
