@@ -197,9 +197,9 @@ namespace Logic.Customization
         /// </summary>
         private void LoadImages()
         {
-            // mainIcons may hold a folder path after LoadCustomizedMainIconsFromFolder, yet it is
-            // still read as a manifest resource name; a null result makes InitIcons throw.
-            Image mImage = GetEmbeddedImage(mainIcons);
+            // mainIcons may hold a file path after LoadCustomizedMainIconsFromFolder, which is
+            // read from disk; a null result makes InitIcons throw.
+            Image mImage = mainIcons == MainIcon ? GetEmbeddedImage(mainIcons) : OpenImageFile(mainIcons);
             Image tImage = GetEmbeddedImage(TrayIcon);
             InitIcons(mImage, tImage);
         }
