@@ -197,8 +197,8 @@ namespace Logic.DataSource
                     }
                 }
                 
-                // A failed save is only logged; the caller still receives p_group as if it had
-                // been stored.
+                // A failed save is logged and the caller receives an empty group, as when the file
+                // cannot be read.
                 bool success = true;
                 try
                 {
@@ -208,6 +208,7 @@ namespace Logic.DataSource
                 {
                     Calvalin.SOLDAFEN.Debug.SoldafenDbg.Logg(Calvalin.SOLDAFEN.Debug.Severity.ERROR, Calvalin.SOLDAFEN.Debug.Block.SOLDAFEN_IO, "ContactGroupsDataSource.UpdateGroup", e.Message);
                     success = false;
+                    return new ContactGroupObject();
                 }
                 if (success)
                 {
