@@ -16,10 +16,10 @@ namespace Logic.DataSource
     public class SmsXmlDataSource
     {
         /// <summary>
-        /// The lock is per instance, so two SmsXmlDataSource instances can read and write the
-        /// message file at the same time.
+        /// The lock is shared by all instances, so only one SmsXmlDataSource instance reads or
+        /// writes the message file at a time.
         /// </summary>
-        private object m_lock = new object();
+        private static object m_lock = new object();
 
         /// <summary>
         /// Set once at type initialization; GetSMSDataSourceNameSafe picks between this and the
