@@ -143,13 +143,17 @@ namespace Logic.DataSource
 
             XElement xSettings = null;
 
-            // Retries until the file loads, replacing an unreadable file with defaults, which
-            // discards all stored choices.
+            // Retries until the file loads, replacing a file that cannot be parsed with defaults,
+            // which discards all stored choices.
             while (xSettings == null)
             {
                 try
                 {
                     xSettings = XElement.Load(CONFIG_FILE_NAME);
+                }
+                catch (IOException) when (File.Exists(CONFIG_FILE_NAME))
+                {
+                    // The file is held by another user; try again without touching it.
                 }
                 catch (Exception e)
                 {

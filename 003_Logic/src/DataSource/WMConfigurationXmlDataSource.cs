@@ -137,10 +137,15 @@ namespace Logic.DataSource
             {
                 try
                 {
-                    // A failed load rewrites the file with defaults, so any stored operator code
-                    // and language are lost and the next pass loads the empty layout. If the
-                    // rewrite itself keeps failing, this loop never ends.
+                    // A load that fails for a reason other than file access rewrites the file with
+                    // defaults, so any stored operator code and language are lost and the next pass
+                    // loads the empty layout. If the file stays locked or the rewrite itself keeps
+                    // failing, this loop never ends.
                     xXmlDoc = XElement.Load(CONFIG_FILE_NAME);
+                }
+                catch (IOException) when (File.Exists(CONFIG_FILE_NAME))
+                {
+                    // The file is held by another user; try again without touching it.
                 }
                 catch (Exception ex)
                 {
