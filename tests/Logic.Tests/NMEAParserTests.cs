@@ -43,13 +43,15 @@ namespace Logic.Tests
         }
 
         [Fact]
-        public void SentenceWithEmptyRequiredFieldIsDropped()
+        public void SentenceWithEmptyRequiredFieldOrVoidFixIsDropped()
         {
             NMEAParser parser = new NMEAParser();
             bool raised = false;
             parser.GPRMCMessageRecieved += m => raised = true;
 
             parser.Parse("$GPRMC,123519,V,,,,,,,230394,,*6A");
+            // A void fix that still carries the last coordinates.
+            parser.Parse("$GPRMC,123519,V,4807.038,N,01131.000,E,022.4,084.4,230394,003.1,W*7D");
 
             Assert.False(raised);
         }

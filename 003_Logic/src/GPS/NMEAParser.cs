@@ -76,7 +76,8 @@ namespace Logic.GPS
                 // kept. Too few fields throw and the exception is logged.
                 if ("" != arrMsg[3] && "" != arrMsg[4]
                     && "" != arrMsg[5] && "" != arrMsg[6]
-                    && "" != arrMsg[1] && "" != arrMsg[9] && "" != arrMsg[8])
+                    && "" != arrMsg[1] && "" != arrMsg[9] && "" != arrMsg[8]
+                    && "A" == arrMsg[2])
                 {
                     GPRMC gprmc = new GPRMC();
                     gprmc.latitudeOfFix = FormatLatitude(arrMsg[3], arrMsg[4]);
