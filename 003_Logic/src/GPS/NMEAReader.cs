@@ -167,8 +167,8 @@ namespace Logic.GPS
 
         private string FormatGpsTime()
         {
-            // Falls back to the raw text only on FormatException; a null or too-short string
-            // throws out of the getter.
+            // Falls back to the raw text when it cannot be formatted, including a null or
+            // too-short string.
             string formattedGpsTime = m_gpsTime;
             try
             {
@@ -183,7 +183,7 @@ namespace Logic.GPS
                  
                 formattedGpsTime = formattedTime.ToLongTimeString();
             }
-            catch (FormatException ex)
+            catch (Exception ex)
             {
                 SoldafenDbg.LogException(ex, Block.GIS, "NMEAReader.FormatGpsTime", "Could not format GPS time string: {0}", m_gpsTime);
             }
@@ -336,7 +336,7 @@ namespace Logic.GPS
             }
             catch (System.Exception ex)
             {
-                SoldafenDbg.LogException(ex, Block.GPS, "NMEAReader.OnDataReceived", "Exception when reading NMEA data. Serial port open: {0}. ", m_SerialPort.IsOpen);
+                SoldafenDbg.LogException(ex, Block.GPS, "NMEAReader.OnDataReceived", "Exception when reading NMEA data. Serial port open: {0}. ", m_SerialPort?.IsOpen ?? false);
             }
         }
 
