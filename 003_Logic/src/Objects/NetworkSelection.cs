@@ -436,8 +436,11 @@ namespace Logic.Objects
                 catch (Exception e)
                 {
                     SoldafenDbg.LogException(e, Block.BLOCK_PROFILES, "NetworkSelection.SetManualPlmnSelection", "Crash");
-                    // Rethrown on the worker thread after logging.
-                    throw e;
+                    // After logging, the busy state is cleared on the dispatcher thread.
+                    dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(() =>
+                    {
+                        IsUpdatingNetworkList = false;
+                    }));
                 }
 
             });
@@ -482,7 +485,10 @@ namespace Logic.Objects
                 catch (Exception e)
                 {
                     SoldafenDbg.LogException(e, Block.BLOCK_PROFILES, "NetworkSelection.SetAutomaticPlmnSelection", "Crash");
-                    throw e;
+                    dispatcher.BeginInvoke(DispatcherPriority.Background, new ThreadStart(() =>
+                    {
+                        IsUpdatingNetworkList = false;
+                    }));
                 }
 
             });
