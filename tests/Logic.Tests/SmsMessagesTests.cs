@@ -155,6 +155,10 @@ namespace Logic.Tests
 
             recivers.TheRecivers.Add(new SMSReciverObject { PhoneNumber = "+46703456789" });
             Assert.Equal("Anna, 0702, +4670...", recivers.Presentation);
+
+            SMSRecivers hiddenSender = new SMSRecivers();
+            hiddenSender.TheRecivers.Add(new SMSReciverObject { PhoneNumber = "" });
+            Assert.Equal("", hiddenSender.Presentation);
         }
 
         [Theory]

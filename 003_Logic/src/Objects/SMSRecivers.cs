@@ -29,12 +29,12 @@ namespace Logic.Objects
                 }
 
                 // Remove the lasting ", " if its small otherwise get the first 17 chars and add "..."
-                if (text.Length < 22 && text.Length > 2) {
+                if (text.Length < 22 && text.Length >= 2) {
                     text = text.Substring(0, text.Length - 2);
                 }
                 else if( text.Length > 0) {
-                    // A single empty presentation gives ", " (length 2), which is cut with
-                    // Substring(0, 17) and throws.
+                    // A single empty presentation gives ", " (length 2), which the first branch
+                    // turns into an empty string.
                     text = text.Substring(0, 17) + "...";
                 }
 
