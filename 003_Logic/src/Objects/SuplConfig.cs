@@ -34,6 +34,7 @@ namespace Logic.Objects
                     m_suplConfig.enableSupl = value;
                     OnPropertyChanged("EnableSupl");
                     OnPropertyChanged("HasChanged");
+                    mConfig.FirePropertyChanged("HasPopUpChanged");
                 }
             }
         }
