@@ -983,11 +983,10 @@ namespace Logic
                 {
                     int id = int.Parse(comandline[comandline.Length - 1]);
                     SMSObject sms = this.SMSList.SMSs.Find(s => s.ID == id);
-                    if (sms == null)
+                    if (sms != null)
                     {
-                        return;
+                        ShowSMS(sms);
                     }
-                    ShowSMS(sms);
                 }
             }
             catch (Exception e)
@@ -1618,7 +1617,7 @@ namespace Logic
             // the file exists. Otherwise the system beep plays.
             if (Customization.SMSShowNewSmsSoundPath && Configuration.UseCustomSound && File.Exists(Configuration.NewSMSSoundPath))
             {
-                PlaySound(Configuration.NewSMSSoundPath, 0, 1);
+                PlaySound(Configuration.NewSMSSoundPath, IntPtr.Zero, 1);
             }
             else
             {
@@ -1627,7 +1626,7 @@ namespace Logic
         }
 
         [DllImport("winmm.dll", SetLastError = true, CallingConvention = CallingConvention.StdCall)]
-        public static extern System.Int64 PlaySound(string lpszName, long hModule, long dwFlags);
+        public static extern bool PlaySound(string lpszName, IntPtr hModule, uint dwFlags);
 
 
         private void ImportDataFromWm5()
@@ -1717,21 +1716,20 @@ namespace Logic
                 SoldafenDbg.Logg(Severity.INFO, Block.SMS, "SMSManager.AddSmsToSmsList", "Number of WM5 SMS to import. Received: {0}, Outbox: {1}, Sent: {2}", norviraSmsList.ReceivedList.Count, norviraSmsList.OutboxList.Count, norviraSmsList.SentList.Count);
             }
 
-            // These loops need all three lists to be non-null. The check above covers only the log
-            // line.
-            foreach (TextMessage msg in norviraSmsList.ReceivedList)
+            // These loops skip a null list. The check above covers only the log line.
+            foreach (TextMessage msg in norviraSmsList.ReceivedList ?? Enumerable.Empty<TextMessage>())
             {
                 // Imported received messages are marked read, outbox messages pending and sent
                 // messages sent. SMSGuiStatus places each in its folder.
                 AddNorviraSms(msg, SMSStatus.InboxRead, SMSGuiStatus.Inbox);
             }
 
-            foreach (TextMessage msg in norviraSmsList.OutboxList)
+            foreach (TextMessage msg in norviraSmsList.OutboxList ?? Enumerable.Empty<TextMessage>())
             {
                 AddNorviraSms(msg, SMSStatus.OutboxSendPending, SMSGuiStatus.Outbox);
             }
 
-            foreach (TextMessage msg in norviraSmsList.SentList)
+            foreach (TextMessage msg in norviraSmsList.SentList ?? Enumerable.Empty<TextMessage>())
             {
                 AddNorviraSms(msg, SMSStatus.Sent, SMSGuiStatus.Sent);
             }
@@ -2078,16 +2076,17 @@ namespace Logic
                     }
                     else
                     {
-                        // Once initialized, ResetLongSmsSupport runs for each listed prefix
-                        // checked before the first match, and a match stops the loop.
+                        // Once initialized, ResetLongSmsSupport runs once, and only when no listed
+                        // prefix matches. A match stops the loop.
                         if (CurrentIMSI.StartsWith(cardNumber))
                         {
                             break;
                         }
-                        else if (!CurrentIMSI.StartsWith(cardNumber))
+                        else if (!operators.Any(o => CurrentIMSI.StartsWith(o.Trim())))
                         {
                             SoldafenDbg.Logg(Severity.INFO, Block.SMS, "SMSManager.LongSmsSupport", "Reset MaxConcatenated, no customized SIM.");
                             Configuration.ResetLongSmsSupport();
+                            break;
                         }
                     }
                 }
@@ -2266,7 +2265,9 @@ namespace Logic
             catch (Exception ex)
             {
                 SoldafenDbg.LogException(ex, Block.SMS, "SmsManager.syncSimSMSStorageWithDiskStorage", "Crash");
-                throw ex;
+                IsResendingOutbox = false;
+                OnPropertyChanged("IsResendingOutbox");
+                updateIsResending();
             }
 
             isSyncingWithSim = false;
@@ -3109,7 +3110,9 @@ namespace Logic
                     catch (Exception ex)
                     {
                         Calvalin.SOLDAFEN.Debug.SoldafenDbg.LogException(ex, Calvalin.SOLDAFEN.Debug.Block.SMS, "SmsManager.DeletePostFromPhoneBook", "Crash");
-                        throw ex;
+                        IsResendingOutbox = false;
+                        OnPropertyChanged("IsResendingOutbox");
+                        updateIsResending();
                     }
                 }));
             thread.Start();
@@ -3710,7 +3713,7 @@ namespace Logic
             Thread thread = new Thread(new ThreadStart(
                 () =>
                 {
-                    SMSToShow.IsProcessing = true;
+                    sms.IsProcessing = true;
                     int err = 0;
                     if (sms.IsSMSSavedOnSIM)
                     {
@@ -3742,7 +3745,7 @@ namespace Logic
                     Configuration.SMSMemoryLeft = smsMemoryStatus.nbrOfSMSOnSIM + "/" + smsMemoryStatus.spaceOnSIM;
 
                     m_smsListOnDisk.UpdateSms(sms);
-                    SMSToShow.IsProcessing = false;
+                    sms.IsProcessing = false;
                 }));
             thread.Start();
             mThreads.Add(thread);
@@ -4152,10 +4155,13 @@ namespace Logic
 
         private void AutoRetrySendOutbox()
         {
-            // SendDraft overwrites NewSMS and SendToNumbers, so both are saved here and restored
-            // afterwards.
+            // SendDraft overwrites NewSMS, SendToNumbers, the To text and the contact selections,
+            // so they are saved here and restored afterwards.
             SMSObject saveSms = NewSMS;
             string saveSendTo = SendToNumbers;
+            string saveSendToContact = sendToContact;
+            List<SelectedSmsContactNumber> saveSelected = GetSelectedSmsContactNumberListCopy();
+            bool sentDraft = false;
             IsResendingOutbox = true;
             OnPropertyChanged("IsResendingOutbox");
             updateIsResending();
@@ -4167,6 +4173,7 @@ namespace Logic
                 if (!sms.IsWaitingForMessageSentEvent)
                 {
                     SendDraft(sms);
+                    sentDraft = true;
                 }
             }
             IsResendingOutbox = false;
@@ -4174,6 +4181,13 @@ namespace Logic
             updateIsResending();
             NewSMS = saveSms;
             SendToNumbers = saveSendTo;
+            if (sentDraft)
+            {
+                selectedSmsContactNumberList = saveSelected;
+                CancelSelectedPhoneBookPosts();
+                sendToContact = saveSendToContact;
+                OnPropertyChanged("SendToContact");
+            }
             OnPropertyChanged("NewSMS");
         }
 
