@@ -96,16 +96,18 @@ namespace SMSUtility.UserControls {
         private void ImportButtonClick(object sender, System.Windows.RoutedEventArgs e) {
             Microsoft.Win32.OpenFileDialog dialog = new Microsoft.Win32.OpenFileDialog();
             dialog.Filter = "csv files (*.csv)|*.csv|xml files (*.xml)|*.xml|All files (*.*)|*.*";
-            dialog.ShowDialog();
-            m_smsManager.PhoneBook.ImportPhoneBook(dialog.FileName);
+            if (dialog.ShowDialog() == true) {
+                m_smsManager.PhoneBook.ImportPhoneBook(dialog.FileName);
+            }
         }
 
         private void ExportButtonClick(object sender, System.Windows.RoutedEventArgs e) {
             Microsoft.Win32.SaveFileDialog dialog = new Microsoft.Win32.SaveFileDialog();
             dialog.DefaultExt = "xml";
             dialog.Filter = "xml files (*.xml)|*.xml|csv files (*.csv)|*.csv";
-            dialog.ShowDialog();
-            m_smsManager.PhoneBook.ExportPhoneBook(dialog.FileName);
+            if (dialog.ShowDialog() == true) {
+                m_smsManager.PhoneBook.ExportPhoneBook(dialog.FileName);
+            }
         }
 
         private void OnDeleteContacts(object sender, System.Windows.RoutedEventArgs e) {
