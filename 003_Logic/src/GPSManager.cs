@@ -506,8 +506,8 @@ namespace Logic
       get { return m_selectedGuiTab; }
       set
       {
-        // Leaving tab 2 discards pending configuration edits.
-        if (m_selectedGuiTab == 2 && value != 2)
+        // Leaving the settings tab discards pending configuration edits.
+        if (m_selectedGuiTab == (int)Logic.Enums.GPSGuiTabs.Settings && value != (int)Logic.Enums.GPSGuiTabs.Settings)
         {
           //Reject all changes, so the UI doesnt data bind the wrong way by resetting its tabs state.
           Configuration.RejectAllChanges();
@@ -901,7 +901,7 @@ namespace Logic
       // All setup runs on a separate thread, and the constructor returns at once. Until
       // initProperties runs, Configuration, SuplConfig, the NMEA reader and the heartbeat timer
       // are null.
-      var task = new Thread(() =>
+      var initThread = new Thread(() =>
         {
           try
           {
@@ -940,7 +940,7 @@ namespace Logic
             throw ex;
           }
         });
-      task.Start();
+      initThread.Start();
     }
 
     /// <summary>
@@ -2012,13 +2012,13 @@ namespace Logic
           {
             System.IO.FileStream fs = new System.IO.FileStream(saveDialog.FileName,
               System.IO.FileMode.Create, System.IO.FileAccess.Write);
-            System.IO.StreamWriter mystr = new System.IO.StreamWriter(fs);
+            System.IO.StreamWriter writer = new System.IO.StreamWriter(fs);
 
-            mystr.Write(NMEAReader.CompleateNMEALogg);
+            writer.Write(NMEAReader.CompleateNMEALogg);
 
             // The writer is disposed before its stream, which flushes the text. Any write error is
             // dropped without a message.
-            mystr.Dispose();
+            writer.Dispose();
             fs.Dispose();
           }
         }

@@ -530,9 +530,9 @@ namespace Logic
             get { return m_selectedTab; }
             set
             {
-                // Leaving the Configuration tab (index 3) discards pending settings edits.
-                // Re-selecting tab 3 does not, because value must differ from 3.
-                if (m_selectedTab == 3 && value != 3)
+                // Leaving the Configuration tab discards pending settings edits. Re-selecting it
+                // does not, because value must differ.
+                if (m_selectedTab == (int)SMSGuiTabs.Configuration && value != (int)SMSGuiTabs.Configuration)
                 {
                     Configuration.RejectTabChanges();
                 }
@@ -717,11 +717,11 @@ namespace Logic
                     // separately.
                     if (items.Count() > 0)
                     {
-                        SelectedSmsContactNumber backupSmsContactItem = items.First();
-                        if (smsContactItem.Contact == backupSmsContactItem.Name)
+                        SelectedSmsContactNumber matchedSelection = items.First();
+                        if (smsContactItem.Contact == matchedSelection.Name)
                         {
                             smsContactItem.IsValidated = true;
-                            smsContactItem.Id = backupSmsContactItem.Id;
+                            smsContactItem.Id = matchedSelection.Id;
                             counter++;
                         }
                     }
@@ -739,9 +739,9 @@ namespace Logic
                     // First() always finds a match, because smsContactsList was built from the
                     // same non-empty entries. With duplicate entries, only the first copy gets the
                     // NotValid flag.
-                    SmsContact backupSmsContactItem = items.First();
+                    SmsContact parsedContact = items.First();
 
-                    if (backupSmsContactItem.IsValidated == false)
+                    if (parsedContact.IsValidated == false)
                     {
                         // The regex and the length check see the untrimmed entry, so leading
                         // spaces count toward the 20 characters.
@@ -763,7 +763,7 @@ namespace Logic
                             {
                                 state = ChangedSmsContact.ContactNameLonger;
                             }
-                            backupSmsContactItem.NotValid = true;
+                            parsedContact.NotValid = true;
                             // Only the first invalid entry decides the state. Later entries are
                             // not checked.
                             break;
@@ -772,7 +772,7 @@ namespace Logic
                         if (contact.Length > MAX_SMS_NUMBER_LENGTH)
                         {
                             state = ChangedSmsContact.PhoneNumber;
-                            backupSmsContactItem.NotValid = true;
+                            parsedContact.NotValid = true;
                             break;
                         }                      
                     }                
@@ -1332,9 +1332,7 @@ namespace Logic
                 // Stored so a later delivery report can find this receiver.
                 reciverObj.MessageReference = e.MessageReference;
 
-                bool updateSuccess = smsObj.UpdateStatus();
-
-                if (updateSuccess)
+                if (smsObj.UpdateStatus())
                 {
                     smsObj.IsWaitingForMessageSentEvent = false;
                 }
@@ -1670,12 +1668,12 @@ namespace Logic
             // The old data folder is a sibling of the part of UserDataPath before
             // "WirelessManager". For example, "C:\Data\WirelessManager\" gives "C:\Data\" plus the
             // vendor folder. A result of 0 or -1 leaves both paths empty.
-            int indexIndex = GlobalProperties.UserDataPath.IndexOf("WirelessManager");
+            int wirelessManagerIndex = GlobalProperties.UserDataPath.IndexOf("WirelessManager");
             string path = "";
 
-            if (indexIndex > 0)
+            if (wirelessManagerIndex > 0)
             {
-                path = GlobalProperties.UserDataPath.Remove(indexIndex) + @"SOLVIMEX\Wireless Manager" + System.IO.Path.DirectorySeparatorChar;
+                path = GlobalProperties.UserDataPath.Remove(wirelessManagerIndex) + @"SOLVIMEX\Wireless Manager" + System.IO.Path.DirectorySeparatorChar;
                 if (Directory.Exists(path))
                 {
                     isSolvimex = true;
@@ -1684,7 +1682,7 @@ namespace Logic
                 // does not.
                 if (!isSolvimex)
                 {
-                    path = GlobalProperties.UserDataPath.Remove(indexIndex) + @"Calvalin\Wireless Manager" + System.IO.Path.DirectorySeparatorChar;
+                    path = GlobalProperties.UserDataPath.Remove(wirelessManagerIndex) + @"Calvalin\Wireless Manager" + System.IO.Path.DirectorySeparatorChar;
                 }
                 // If neither folder exists the paths stay empty, File.Exists returns false for
                 // them and nothing is imported.
@@ -1888,20 +1886,20 @@ namespace Logic
                     }
                     else if (nameField.Length == 2)
                     {
-                        IEnumerable<PhoneBookPostObject> inst;
+                        IEnumerable<PhoneBookPostObject> sameNamePosts;
                        
                         // Split entries of one contact are merged by name into one new post, one
                         // number per suffix. Legacy single-number posts are never merged.
-                        inst = unsavedPosts.Where(p => p.Name.Equals(nameField[0]) && p.LegacyNumberFormat.Equals(false));
+                        sameNamePosts = unsavedPosts.Where(p => p.Name.Equals(nameField[0]) && p.LegacyNumberFormat.Equals(false));
 
-                        if (inst.Count() == 0)
+                        if (sameNamePosts.Count() == 0)
                         {
                             postObject = new PhoneBookPostObject() { Name = nameField[0] };
                             unsavedPosts.Add(postObject);
                         }
                         else
                         {
-                            postObject = inst.First();
+                            postObject = sameNamePosts.First();
                         }
                         switch (nameField[1])
                         {
@@ -2061,13 +2059,13 @@ namespace Logic
 
                 foreach (string op in operators)
                 {
-                    string cardNumber = op.Trim();
+                    string imsiPrefix = op.Trim();
 
                     // Before initialization, the first matching prefix applies the customized
                     // maximum.
                     if (!Configuration.LongSmsSupportInitialized)
                     {
-                        if (CurrentIMSI.StartsWith(cardNumber))
+                        if (CurrentIMSI.StartsWith(imsiPrefix))
                         {                            
                             SoldafenDbg.Logg(Severity.INFO, Block.SMS, "SMSManager.LongSmsSupport", "Updating MaxConcatenated.");
                             Configuration.SetLongSmsSupport(Customization.SmsLongSmsSupportMaxConcatenated);
@@ -2078,7 +2076,7 @@ namespace Logic
                     {
                         // Once initialized, ResetLongSmsSupport runs once, and only when no listed
                         // prefix matches. A match stops the loop.
-                        if (CurrentIMSI.StartsWith(cardNumber))
+                        if (CurrentIMSI.StartsWith(imsiPrefix))
                         {
                             break;
                         }
@@ -2219,9 +2217,9 @@ namespace Logic
 
                     LongSmsSupport();
 
-                    List<SMSContent> missingSms = m_wmCore.GetSMSList(ref err);
+                    List<SMSContent> simSmsList = m_wmCore.GetSMSList(ref err);
 
-                    foreach (SMSContent smsContent in missingSms)
+                    foreach (SMSContent smsContent in simSmsList)
                     {
                         SMSObject smsObj = SMSList.Find(CurrentIMSI, smsContent);
                         if (smsObj != null)
@@ -2677,8 +2675,8 @@ namespace Logic
         private bool ResetNumberIsSelected(PhoneBookPostObject item, SelectedPhoneNumber selectedNumber)
         {
             var itemToReset = false;
-            var smsObject = from post in selectedSmsContactNumberList where (post.Id == item.ID && post.SelectedNumber == selectedNumber) select post;
-            if (smsObject.Count() == 0)
+            var matchingSelections = from post in selectedSmsContactNumberList where (post.Id == item.ID && post.SelectedNumber == selectedNumber) select post;
+            if (matchingSelections.Count() == 0)
             {
                 itemToReset = true;
             }
@@ -2694,8 +2692,8 @@ namespace Logic
         private bool SelectNumberIsSelected(PhoneBookPostObject item, SelectedPhoneNumber selectedNumber)
         {
             var itemToSelect = false;
-            var smsObject = from post in selectedSmsContactNumberList where (post.Id == item.ID && post.SelectedNumber == selectedNumber) select post;
-            if (smsObject.Count() > 0)
+            var matchingSelections = from post in selectedSmsContactNumberList where (post.Id == item.ID && post.SelectedNumber == selectedNumber) select post;
+            if (matchingSelections.Count() > 0)
             {
                 itemToSelect = true;
             }
@@ -2825,17 +2823,17 @@ namespace Logic
                 numbers += "; ";
             }
 
-            string phoneBookNumbers = "";
+            string phoneBookContactNames = "";
 
             if (!contactNames.ToString().Equals(string.Empty))
             {
                 // Drops only the trailing space. For example, "Anna; Bo Mobile; " becomes "Anna;
                 // Bo Mobile;", so every name ends with ';' for the Contains checks in
                 // ParseContacts.
-                phoneBookNumbers = contactNames.ToString().Substring(0, contactNames.Length - 1);
+                phoneBookContactNames = contactNames.ToString().Substring(0, contactNames.Length - 1);
             }
 
-            this.SendToContact = ParseContacts(numbers, phoneBookNumbers, copySelectedSmsContactNumberList);
+            this.SendToContact = ParseContacts(numbers, phoneBookContactNames, copySelectedSmsContactNumberList);
 
             if (sendToNumbers.ToString().Equals(string.Empty))
             {
@@ -2923,8 +2921,8 @@ namespace Logic
                 {
                     // An entry equal in name, id, number and kind to one already listed is
                     // skipped. A zero-length array adds nothing.
-                    var smsObject = from post in selectedSmsContactNumberList where (post.Name == item.Name && post.Id == item.Id && post.Number == item.Number && post.SelectedNumber == item.SelectedNumber) select post;
-                    if (smsObject.Count() == 0)
+                    var matchingSelections = from post in selectedSmsContactNumberList where (post.Name == item.Name && post.Id == item.Id && post.Number == item.Number && post.SelectedNumber == item.SelectedNumber) select post;
+                    if (matchingSelections.Count() == 0)
                     {
                         selectedSmsContactNumberList.Add(item);
                     }
@@ -3059,10 +3057,10 @@ namespace Logic
             PhoneBookStorageStatus pbStorageStatus = m_wmCore.GetPhoneBookStorageStatus(ref err);
             Configuration.PhoneBookMemoryLeft = pbStorageStatus.nbrOfPostsOnSIM + "/" + pbStorageStatus.spaceOnSIM;
 
-            bool thereWasNoErrorDuringSave = PhoneBook.DeletePost(post);
+            bool isDeleted = PhoneBook.DeletePost(post);
 
             Groups.ContactDeletedFromPhonebook(post);
-            if (thereWasNoErrorDuringSave)
+            if (isDeleted)
             {
                 // Receivers are unlinked only after both the collection removal and the disk
                 // delete succeeded.
@@ -3080,7 +3078,7 @@ namespace Logic
                     }
                 }
             }
-            return thereWasNoErrorDuringSave;
+            return isDeleted;
         }
 
         public bool DeletePostFromPhoneBook(int[] ids)
@@ -3397,10 +3395,8 @@ namespace Logic
 
         private string FormatPhoneNumber(string newPhoneNumber)
         {
-            string PhoneNumber = newPhoneNumber;
             // Only spaces are removed. Other separators are passed to the modem unchanged.
-            PhoneNumber = PhoneNumber.Replace(" ", "");
-            return PhoneNumber;
+            return newPhoneNumber.Replace(" ", "");
         }
 
         /// <summary>
@@ -3661,10 +3657,10 @@ namespace Logic
                     MessageBoxResult result = MessageBox.Show(SmsMessage.Instance().MessageBoxReplyRequestReplyText, SmsMessage.Instance().MessageBoxReplyRequestHeading, MessageBoxButtons.YesNo, MessageBoxImage.Question, MessageBoxIcon.SMS);
                     if (result == MessageBoxResult.Yes)
                     {
-                        SMSReciverObject senderSms = SMSToShow.Recivers.GetFirst();
-                        if (senderSms != null)
+                        SMSReciverObject senderReciver = SMSToShow.Recivers.GetFirst();
+                        if (senderReciver != null)
                         {
-                            PhoneBookPostObject post = senderSms.PhoneBookPost;
+                            PhoneBookPostObject post = senderReciver.PhoneBookPost;
                             String phoneNumber = SMSToShow.Recivers.GetFirst().PhoneNumber;
                             AddItemToSelectedSmsContactNumberList(phoneNumber, post);
 
@@ -4095,14 +4091,14 @@ namespace Logic
                 numbers += "; ";
             }
 
-            string phoneBookNumbers = "";
+            string phoneBookContactNames = "";
 
             if (!contactNames.ToString().Equals(string.Empty))
             {
-                phoneBookNumbers = contactNames.ToString().Substring(0, contactNames.Length - 1);
+                phoneBookContactNames = contactNames.ToString().Substring(0, contactNames.Length - 1);
             }
 
-            this.SendToContact = ParseContacts(numbers, phoneBookNumbers, copySelectedSmsContactNumberList);
+            this.SendToContact = ParseContacts(numbers, phoneBookContactNames, copySelectedSmsContactNumberList);
 
             if (sendToNumbers.ToString().Equals(string.Empty))
             {

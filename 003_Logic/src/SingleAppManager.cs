@@ -479,14 +479,13 @@ namespace Logic
             {
                 case "ShowWM":
                     ShowWindow = true;
-                    SelectedWindow = 0;
+                    SelectedWindow = (int)SelectedWindows.WirelessManager;
                     break;
                 case "ShowSMS":
                     ShowWindow = true;
-                    // Tab 0 of the SMS screen is the message view, and tab 2 is the phone book.
-                    // Both live under SelectedWindow 1.
-                    SMSManager.SelectedTab = 0;
-                    SelectedWindow = 1;
+                    // The message view and the phone book are both tabs of the SMS screen.
+                    SMSManager.SelectedTab = (int)SMSGuiTabs.Messages;
+                    SelectedWindow = (int)SelectedWindows.SMSUtility;
                     break;
                 case "ShowGPS":
                     ShowWindow = true;
@@ -494,12 +493,12 @@ namespace Logic
                     break;
                 case "ShowPhoneBook":
                     ShowWindow = true;
-                    SMSManager.SelectedTab = 2;
-                    SelectedWindow = 1;
+                    SMSManager.SelectedTab = (int)SMSGuiTabs.PhoneBook;
+                    SelectedWindow = (int)SelectedWindows.SMSUtility;
                     break;
                 case "ShowSettings":
                     ShowWindow = true;
-                    SelectedWindow = 3;
+                    SelectedWindow = (int)SelectedWindows.Settings;
                     break;
                 case "Help":
                     ShowHelp = true;
@@ -566,9 +565,8 @@ namespace Logic
             }
         }
 
-        private string ToUrl(string p)
+        private string ToUrl(string url)
         {
-            string url = p;
             if (url.StartsWith("http://") || url.StartsWith("https://"))
             {
                 return url;

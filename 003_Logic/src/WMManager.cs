@@ -395,8 +395,7 @@ namespace Logic
                         retStr = Message.ConnectionNoProfile;
                         break;
                     case ModuleState.SimError:
-                        var simState = SIM.LockType;
-                        switch (simState)
+                        switch (SIM.LockType)
                         {
                             case LockType.Sim_NotResponding:
                                 retStr = Message.SimNotRespondingInfoText;
@@ -848,8 +847,7 @@ namespace Logic
             {
                 // Only on the change from no service to service is the connection state fetched
                 // again and the session counters reset.
-                var cs = m_wmCore.GetConnectionState(ref m_lastError);
-                setConnectionState(cs);
+                setConnectionState(m_wmCore.GetConnectionState(ref m_lastError));
                 Connection.Statistics.ResetSession();
             }
             m_hasService = e.HasService;
@@ -956,7 +954,7 @@ namespace Logic
             if (e.Lock == LockType.Puk1)
             {
                 OnWMCoreEvent(CLOSE_SETTINGS);
-                SelectedGUITab = 0;
+                SelectedGUITab = (int)WMGuiTabs.Connection;
             }
         }
 
@@ -1663,7 +1661,7 @@ namespace Logic
                 if (SIM.LockType != LockType.Unlocked)
                 {
                     // Any SIM lock or error moves the settings dialog back to its first tab.
-                    SelectedSettingsTab = 0;
+                    SelectedSettingsTab = (int)SettingTabs.SIM;
                     switch (SIM.LockType)
                     {
                         case LockType.Sim_NotResponding:
@@ -2091,8 +2089,7 @@ namespace Logic
                 Connection.Operator = Message.ConnectionSearchingOperator;
             }
 
-            var cs = m_wmCore.GetConnectionState(ref error);
-            setConnectionState(cs);
+            setConnectionState(m_wmCore.GetConnectionState(ref error));
             Information.NetworkIP = m_wmCore.GetIPAddress(ref error);
             string nameServer1 = "";
             string nameServer2 = "";
