@@ -1657,7 +1657,7 @@ namespace Logic
                 m_wmCore.Open();
               }
             }
-            else if (status == 1006) // Certificate is untrusted
+            else if (status == 1006) // Device not responding
             {
               // This only clears the responding flag. The next heartbeat with status 0 restores it
               // through the branch above.
