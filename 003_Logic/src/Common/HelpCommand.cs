@@ -72,10 +72,8 @@ namespace Logic.Common
                 // Without a help file nothing is shown and no error is raised.
                 return;
             }
-            // assign the id 
             string htmlFile = string.Empty;
-            string id = moduleType;
-            switch (id)
+            switch (moduleType)
             {
                 case "":
                     htmlFile = string.Empty;

@@ -18,8 +18,8 @@ namespace Logic.Common
         public static bool AllowedPhoneNumberCharacter(string number)
         {
             bool isValid = true;
-            Regex validationType = new Regex(cPhoneNumberRegexStr);
-            if (!validationType.IsMatch(number))
+            Regex regex = new Regex(cPhoneNumberRegexStr);
+            if (!regex.IsMatch(number))
             {
                 isValid = false;
             }

@@ -368,15 +368,15 @@ namespace Logic.Common
             // This is logged on every call, whether or not either read worked.
             SoldafenDbg.Logg(Severity.MEDIUM, Block.LOGIC, "RegistryHandler.GetDefaultRadioAccessTecno", "Failed to read WMCore Registry key: ");
 
-            RadioMode m_radioAccessTecno = RadioMode.AUTOMATIC;
+            RadioMode radioMode = RadioMode.AUTOMATIC;
             // 6 and 5 are mapped to single modes. Every other value, including the default of 1
             // when both reads fail, gives AUTOMATIC.
             if (iRetVal == 6)
-                m_radioAccessTecno = RadioMode.WCDMA_ONLY;
+                radioMode = RadioMode.WCDMA_ONLY;
             else if (iRetVal == 5)
-                m_radioAccessTecno = RadioMode.GSM_ONLY;
+                radioMode = RadioMode.GSM_ONLY;
 
-            return m_radioAccessTecno;
+            return radioMode;
         }
 
         /* retrieves the number of digits for contact matching from the registry */
@@ -721,11 +721,11 @@ namespace Logic.Common
                     m_wmListenerEvent = Calls.CreateEvent(IntPtr.Zero, false, false, null);
 
                     Calls.RegOpenKey(new IntPtr((int)REGHandles.HKEY_CURRENT_USER), REG_KEY_WM, out m_wmListenerKey);
-                    Calls.RegNotifyChangeKeyValue(m_wmListenerKey, true, (int)(UInt32)RegNotify.Change_Last_Set, m_wmListenerEvent, true);
+                    Calls.RegNotifyChangeKeyValue(m_wmListenerKey, true, (int)RegNotify.Change_Last_Set, m_wmListenerEvent, true);
 
                     // Waits without a timeout, so only a registry write under the key or
                     // Thread.Abort ends the wait.
-                    Calls.WaitForSingleObject(m_wmListenerEvent, -1);
+                    Calls.WaitForSingleObject(m_wmListenerEvent, Define.INFINITE);
 
                     int val = getWmShowMainValue();
                     // Only 1 is a request. Resetting to 0 is itself a change, and it wakes the
@@ -765,9 +765,9 @@ namespace Logic.Common
                 {
                     m_smsListenerEvent = Calls.CreateEvent(IntPtr.Zero, false, false, null);
                     Calls.RegOpenKey(new IntPtr((int)REGHandles.HKEY_CURRENT_USER), REG_KEY_SMS, out m_smsListenerKey);
-                    Calls.RegNotifyChangeKeyValue(m_smsListenerKey, true, (int)(UInt32)RegNotify.Change_Last_Set, m_smsListenerEvent, true);
+                    Calls.RegNotifyChangeKeyValue(m_smsListenerKey, true, (int)RegNotify.Change_Last_Set, m_smsListenerEvent, true);
 
-                    Calls.WaitForSingleObject(m_smsListenerEvent, -1);
+                    Calls.WaitForSingleObject(m_smsListenerEvent, Define.INFINITE);
 
                     int val = getShowSmsValue();
                     // Any value other than the idle value is passed on as a message id, and the

@@ -125,8 +125,8 @@ namespace Logic.Controls
         /// </summary>
         private static void OnToggleChanged(DependencyObject sender, DependencyPropertyChangedEventArgs e)
         {
-            ImageButtonControl toggle = (ImageButtonControl)sender;
-            toggle.UpDateImageAndText();
+            ImageButtonControl button = (ImageButtonControl)sender;
+            button.UpDateImageAndText();
         }
 
         public string TextTrue

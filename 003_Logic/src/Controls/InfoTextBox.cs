@@ -160,8 +160,8 @@ namespace Logic.Controls
         {
             bool isValid = true;
             // Built anew on every call.
-            Regex validationType = new Regex(regularExpression);
-                if (!validationType.IsMatch(text))
+            Regex regex = new Regex(regularExpression);
+                if (!regex.IsMatch(text))
                 {
                     isValid = false;
                 }

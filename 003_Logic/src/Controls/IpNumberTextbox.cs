@@ -64,7 +64,7 @@ namespace Logic.Controls
             }
 
             // Validate the value
-            value = ValidateAtStartUp(value);
+            value = NormalizeIpAddress(value);
 
             return value;
         }
@@ -74,7 +74,7 @@ namespace Logic.Controls
         /// Reformats any text into the fixed form; text that is not four blocks of at most three
         /// digits, each 0 to 255, becomes the empty form.
         /// </summary>
-        private static string ValidateAtStartUp(string oldIpAddress)
+        private static string NormalizeIpAddress(string oldIpAddress)
         {
             string[] addrBlocks = oldIpAddress.Replace(" ", "").Split('.');
 
@@ -315,9 +315,7 @@ namespace Logic.Controls
             int startIndex = GetStartIndexPosition(block);
 
             // Needs Text in the fixed form; a shorter Text throws here.
-            string currentBlock = this.Text.Substring(startIndex, 3).Replace(" ", "");
-
-            return currentBlock;
+            return this.Text.Substring(startIndex, 3).Replace(" ", "");
         }
 
 

@@ -140,13 +140,13 @@ namespace Logic.Controls
             }
             else // it's false so there is no need to show Message box
             {
-                string ShowMsgBoxAgain = MessageBoxDataSource.GetMsgBoxAnswer(icon.ToString(), messageBoxName.ToString());
+                string storedAnswer = MessageBoxDataSource.GetMsgBoxAnswer(icon.ToString(), messageBoxName.ToString());
 
-                if (ShowMsgBoxAgain != string.Empty)
+                if (storedAnswer != string.Empty)
                 {
                     // The stored text must be a MessageBoxResult name, because Enum.Parse throws
                     // on any other value.
-                    result = (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), ShowMsgBoxAgain);
+                    result = (MessageBoxResult)Enum.Parse(typeof(MessageBoxResult), storedAnswer);
                 }
                 else
                 {

@@ -201,8 +201,8 @@ namespace Logic.Controls
 
         private void setStatusWindowLocation(Point currentCursorPos)
         {
-            Rect taskBarPosition = Calls.GetTaskBarPosition();
-            pos taskbarPosition = getTaskbarPosition(taskBarPosition);
+            Rect taskBarRect = Calls.GetTaskBarPosition();
+            pos taskbarPosition = getTaskbarPosition(taskBarRect);
 
             // get a reference to our status window's HWND, then pass it as a HwndSource to work out the DPI
             WindowInteropHelper wih = new WindowInteropHelper(m_statusWindow);
@@ -220,8 +220,8 @@ namespace Logic.Controls
 
 
             // Transform a point using the Matrix struct
-            System.Windows.Point taskbarTopLeft = m.Transform(new System.Windows.Point(taskBarPosition.left, taskBarPosition.top));
-            System.Windows.Point taskbarBottomRight = m.Transform(new System.Windows.Point(taskBarPosition.right, taskBarPosition.bottom));
+            System.Windows.Point taskbarTopLeft = m.Transform(new System.Windows.Point(taskBarRect.left, taskBarRect.top));
+            System.Windows.Point taskbarBottomRight = m.Transform(new System.Windows.Point(taskBarRect.right, taskBarRect.bottom));
             // At 144 DPI TransformFromDevice scales by 96/144, so a device x of 1920 becomes 1280.
             System.Windows.Point cursorDp = m.Transform(new System.Windows.Point(currentCursorPos.x, currentCursorPos.y));
 

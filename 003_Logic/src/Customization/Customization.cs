@@ -267,7 +267,7 @@ namespace Logic.Customization
                 }
 
                 // Get the operator folder name
-                operatorFolderName = GetOperatorName(mccAndMnc, resAssembly);
+                operatorFolderName = GetOperatorFolderName(mccAndMnc, resAssembly);
 
                 // Get the operator cust xml file
                 if(!operatorFolderName.Equals(String.Empty))
@@ -488,7 +488,7 @@ namespace Logic.Customization
         /// ThreeDigitMNC is true. For MCC "001" and MNC "1", this gives "00101" or "001001". A
         /// longer MNC is kept whole.
         /// </summary>
-        private String GetOperatorName(String mccAndmnc, Assembly res)
+        private String GetOperatorFolderName(String mccAndmnc, Assembly res)
         {
             if (res == null)
             {
@@ -504,7 +504,6 @@ namespace Logic.Customization
             XElement operatorMappingRoot = XElement.Load(new StreamReader(operatorMappingXmlStream));
             string imsiMcc, imsiMnc;
             int imsiMncLengthInNetworkFormat;
-            string operatorName;
 
             foreach (XElement operatorElement in operatorMappingRoot.Elements(OPERATOR_MAPPPING_XML_OPERATOR_TAG))
             {
@@ -526,10 +525,8 @@ namespace Logic.Customization
                         // search continues.
                         if (operatorElement.Attribute(OPERATOR_MAPPPING_XML_OPERATOR_FOLDER_ATTRIBUTE) != null)
                         {
-                            operatorName = operatorElement.Attribute(
+                            return operatorElement.Attribute(
                                 OPERATOR_MAPPPING_XML_OPERATOR_FOLDER_ATTRIBUTE).Value;
-
-                            return operatorName;
                         }
                     }
                 }
@@ -549,22 +546,22 @@ namespace Logic.Customization
 			// Removed everywhere first, so reinserting it cannot create a duplicate attribute.
 			xaml = xaml.Replace(namespace_string, "");
 
-			int index1 = xaml.IndexOf(">");
-			int index2 = xaml.IndexOf("/>");
-			int index3 = 0;
+			int firstCloseIndex = xaml.IndexOf(">");
+			int selfCloseIndex = xaml.IndexOf("/>");
+			int insertIndex = 0;
 			// Inserts before the end of the first tag. For "<SolidColorBrush Color='Red'/>", the
 			// first ">" belongs to "/>", so the insert goes before "/>". For "<Style><Setter
 			// .../></Style>", the first ">" comes earlier and is used.
-			if( index1 < index2 && index1 > 0 )
+			if( firstCloseIndex < selfCloseIndex && firstCloseIndex > 0 )
 			{
-				index3 = index1;
+				insertIndex = firstCloseIndex;
 			}
             else
             {
-				index3 = (index2 > 0) ? index2 : index1;
+				insertIndex = (selfCloseIndex > 0) ? selfCloseIndex : firstCloseIndex;
 			}
 
-			xaml = xaml.Insert(index3, " " + namespace_string + " ");
+			xaml = xaml.Insert(insertIndex, " " + namespace_string + " ");
 
 			try
 			{

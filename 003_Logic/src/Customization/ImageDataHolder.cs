@@ -27,7 +27,7 @@ namespace Logic.Customization
         private static bool isImagesLoaded;
 
         #region MainImages
-        private string mainIcons;
+        private string mainIconsSource;
 
         private ImageSource imageInit, imageModuleNotFound, imageModuleNotResponding,
             imageWarning, imageWDisabled,
@@ -171,7 +171,7 @@ namespace Logic.Customization
         #region constructors
         private ImageDataHolder()
         {
-            mainIcons = MainIcon;
+            mainIconsSource = MainIcon;
         }
 
         private static ImageDataHolder imageDataHolder = null;
@@ -192,14 +192,14 @@ namespace Logic.Customization
          #region private methods
 
         /// <summary>
-        /// Loads the main strip from mainIcons and the tray strip from the embedded resource, then
+        /// Loads the main strip from mainIconsSource and the tray strip from the embedded resource, then
         /// rebuilds every image and icon.
         /// </summary>
         private void LoadImages()
         {
-            // mainIcons may hold a file path after LoadCustomizedMainIconsFromFolder, which is
+            // mainIconsSource may hold a file path after LoadCustomizedMainIconsFromFolder, which is
             // read from disk; a null result makes InitIcons throw.
-            Image mImage = mainIcons == MainIcon ? GetEmbeddedImage(mainIcons) : OpenImageFile(mainIcons);
+            Image mImage = mainIconsSource == MainIcon ? GetEmbeddedImage(mainIconsSource) : OpenImageFile(mainIconsSource);
             Image tImage = GetEmbeddedImage(TrayIcon);
             InitIcons(mImage, tImage);
         }
@@ -226,7 +226,7 @@ namespace Logic.Customization
                 {
                     // Each frame becomes a WPF BitmapSource through a GDI bitmap handle so the
                     // images can be used in WPF windows.
-                    wmMainIconsList.Add((ImageSource)Imaging.CreateBitmapSourceFromHBitmap(
+                    wmMainIconsList.Add(Imaging.CreateBitmapSourceFromHBitmap(
                                 ((System.Drawing.Bitmap)img).GetHbitmap(),
                                 IntPtr.Zero,
                                 System.Windows.Int32Rect.Empty,
@@ -323,8 +323,7 @@ namespace Logic.Customization
                 {
                     if (stream != null)
                     {
-                        var imageResult = new Bitmap(stream);
-                        return imageResult;
+                        return new Bitmap(stream);
                     }
                     else
                     {
@@ -354,7 +353,7 @@ namespace Logic.Customization
         {
             if (mainIconsPath.Length > 0)
             {
-                mainIcons = mainIconsPath;
+                mainIconsSource = mainIconsPath;
             }
             LoadImages();
         }

@@ -181,10 +181,9 @@ namespace Logic.Customization
                         Bitmap cloneBitmap = bmp.Clone(cloneRect, PixelFormat.Format32bppArgb);
                         // Int32Rect.Empty converts the whole cloned frame. Each frame becomes a
                         // separate WPF image.
-                        ImageSource temp = System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
+                        imageSources.Add(System.Windows.Interop.Imaging.CreateBitmapSourceFromHBitmap(
                             cloneBitmap.GetHbitmap(), IntPtr.Zero, Int32Rect.Empty,
-                            System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions());
-                        imageSources.Add(temp);
+                            System.Windows.Media.Imaging.BitmapSizeOptions.FromEmptyOptions()));
                     }
                     // The frame order in the strip does not follow the field order. Frame 1 serves
                     // both module states, frame 4 serves both WDisabled and NoRadio, and frame 3
@@ -456,8 +455,7 @@ namespace Logic.Customization
                 // Plain string concatenation, so ApplicationPath must already end with a path
                 // separator.
                 string gpsUtilityFilePath = GlobalProperties.ApplicationPath + "GPSUtility.exe";
-                bool fileExist = File.Exists(gpsUtilityFilePath);
-                return fileExist;
+                return File.Exists(gpsUtilityFilePath);
             }
 
         }

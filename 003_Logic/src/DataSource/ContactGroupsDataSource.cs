@@ -58,10 +58,10 @@ namespace Logic.DataSource
                 // never empty.
                 CheckForXmlFile();
 
-                XElement xmlMessages;
+                XElement xGroups;
                 try
                 {
-                    xmlMessages = XElement.Load(GROUPS_FILE_NAME);
+                    xGroups = XElement.Load(GROUPS_FILE_NAME);
                 }
                 catch (Exception e)
                 {
@@ -71,7 +71,7 @@ namespace Logic.DataSource
 
                 ObservableCollection<ContactGroupObject> groupList = new ObservableCollection<ContactGroupObject>();
 
-                foreach (var element in xmlMessages.Elements(GROUPS_XML_GROUP))
+                foreach (var element in xGroups.Elements(GROUPS_XML_GROUP))
                 {                    
                     ContactGroupObject gObject = new ContactGroupObject();
                     // Element(...) is dereferenced before the null test, so a group with no

@@ -27,7 +27,7 @@ namespace Logic.DataSource
         {
             if (!File.Exists(CONFIG_FILE_NAME))
             {
-                CreateDefaultWmXml();
+                CreateDefaultMessageBoxesXml();
             }
         }
         #endregion
@@ -42,7 +42,7 @@ namespace Logic.DataSource
                 msgBoxName = msgBoxName + "_FromSIM" + SimICCID();
             }
 
-            XElement xSettings = GetWmSettingsXml();
+            XElement xSettings = GetMessageBoxesXml();
 
             // Throws if utility is not one of the root's children (WM, SMS, GPS).
             XElement xSetting = xSettings.Element(utility).Element(msgBoxName);
@@ -62,7 +62,7 @@ namespace Logic.DataSource
                 msgBoxName = msgBoxName + "_FromSIM" + SimICCID();
             }
 
-            XElement xSettings = GetWmSettingsXml();
+            XElement xSettings = GetMessageBoxesXml();
 
             XElement xSetting = xSettings.Element(utility).Element(msgBoxName);
 
@@ -85,8 +85,8 @@ namespace Logic.DataSource
                 msgBoxName = msgBoxName + "_FromSIM" + SimICCID();
             }
 
-            XElement xSettings = GetWmSettingsXml();
-            // Reloads the file already loaded by GetWmSettingsXml, which has already ensured the
+            XElement xSettings = GetMessageBoxesXml();
+            // Reloads the file already loaded by GetMessageBoxesXml, which has already ensured the
             // file exists.
             xSettings = XElement.Load(CONFIG_FILE_NAME);
             XElement xSetting = xSettings.Element(utility).Element(msgBoxName);
@@ -116,7 +116,7 @@ namespace Logic.DataSource
         /// </summary>
         public static void ResetMsgBoxProperties(string utility)
         {
-            XElement xSettings = GetWmSettingsXml();
+            XElement xSettings = GetMessageBoxesXml();
 
             xSettings = XElement.Load(CONFIG_FILE_NAME);
             
@@ -133,12 +133,12 @@ namespace Logic.DataSource
         }
         #endregion
 
-        private static XElement GetWmSettingsXml()
+        private static XElement GetMessageBoxesXml()
         {
             if (!File.Exists(CONFIG_FILE_NAME))
             {
-                //WM xml file does not exist, create one with default values and save it
-                CreateDefaultWmXml();
+                //message box xml file does not exist, create one with default values and save it
+                CreateDefaultMessageBoxesXml();
             }
 
             XElement xSettings = null;
@@ -158,7 +158,7 @@ namespace Logic.DataSource
                 catch (Exception e)
                 {
                     SoldafenDbg.Logg(Severity.ERROR, Block.SOLDAFEN_IO, "DataSource.MessageBoxDataSource", "The xml file was corruped: " + e.Message + " A new file with default settings is created");
-                    CreateDefaultWmXml();
+                    CreateDefaultMessageBoxesXml();
                 }
             }
             return xSettings;
@@ -167,7 +167,7 @@ namespace Logic.DataSource
         /// <summary>
         /// Creates the three tool sections empty; lookups then fall back to defaults.
         /// </summary>
-        private static void CreateDefaultWmXml()
+        private static void CreateDefaultMessageBoxesXml()
         {
             XElement xmlDoc = new XElement(CONFIG_XML_ROOT_NAME,
                                             new XElement(CONFIG_XML_POST_WM),

@@ -109,7 +109,7 @@ namespace Logic.DataSource {
                 new XElement("EmailAddress", post.EmailAddress)
             );
             phoneBookFile.Add(newPost);
-            bool saveToDev = true;
+            bool isSaved = true;
             try {
                 phoneBookFile.Save(PHONE_BOOK_FILE_NAME);
             }
@@ -122,12 +122,12 @@ namespace Logic.DataSource {
                 }
                 catch { }
                 SoldafenDbg.Logg(Severity.Debug, Block.XT_PHONEBOX, "PhoneBookXmlDataSource.InsertPost", ex.Message + " Name = " + post.Name + ", nr =  " + post.MobileNumber);
-                saveToDev = false;
+                isSaved = false;
                 // Int32.MinValue marks a failed save on the returned object; callers get the post
                 // back rather than null, so they must check the ID to tell success from failure.
                 post.ID = Int32.MinValue;
             }
-            if (saveToDev) {
+            if (isSaved) {
                 SoldafenDbg.Logg(Severity.Trace, Block.XT_PHONEBOX, "PhoneBookXmlDataSource.InsertPost", "Post Saved to notebook");
             }
             return post;

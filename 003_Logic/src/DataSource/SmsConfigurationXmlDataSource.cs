@@ -41,7 +41,7 @@ namespace Logic.DataSource
                 // file holds more than one.
                 XElement root = new XElement(CONFIG_XML_ROOT_NAME, new XElement(CONFIG_XML_POST_NAME,
                     new XElement("ServiceCenter", "new"),
-                    new XElement("ValidityPeriod", (60 * 60 * 24 * 7/* one week */).ToString()),
+                    new XElement("ValidityPeriod", ((int)Calvalin.SOLDAFEN.SMSValidityPeriod.One_week).ToString()),
                     new XElement("DeliveryReport", RegistryHandler.GetDefaultIsSMSDeliveryReportEnabled()),
                     new XElement("StatusReport", "false"),
                     new XElement("RequestReply", "false"),

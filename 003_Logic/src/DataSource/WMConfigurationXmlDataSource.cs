@@ -82,8 +82,8 @@ namespace Logic.DataSource
         public static SupportedLanguages GetLanguage()
         {
             XElement configurationXml = GetWmSettingsXml();
-            XElement lastMccAndMncElement = configurationXml.Element(CONFIG_XML_POST_NAME).Element(CONFIG_XML_LANGUAGE);
-            if (lastMccAndMncElement == null)
+            XElement languageElement = configurationXml.Element(CONFIG_XML_POST_NAME).Element(CONFIG_XML_LANGUAGE);
+            if (languageElement == null)
             {
                 return SupportedLanguages.LangNone;
             }
@@ -92,7 +92,7 @@ namespace Logic.DataSource
                 // The stored text must be an integer. Any other text makes int.Parse throw, and
                 // GetWmSettingsXml does not catch that. The number is cast to the enum without a
                 // range check.
-                return (SupportedLanguages)int.Parse(lastMccAndMncElement.Value);
+                return (SupportedLanguages)int.Parse(languageElement.Value);
             }
         }
 
@@ -102,14 +102,14 @@ namespace Logic.DataSource
             // The second load replaces the document from the line above, so the missing-file and
             // damaged-file recovery in GetWmSettingsXml does not protect this read.
             configurationXml = XElement.Load(CONFIG_FILE_NAME);
-            XElement lastMccAndMncElement = configurationXml.Element(CONFIG_XML_POST_NAME).Element(CONFIG_XML_LANGUAGE);
-            if (lastMccAndMncElement == null)
+            XElement languageElement = configurationXml.Element(CONFIG_XML_POST_NAME).Element(CONFIG_XML_LANGUAGE);
+            if (languageElement == null)
             {
                 configurationXml.Element(CONFIG_XML_POST_NAME).Add(new XElement(CONFIG_XML_LANGUAGE, ((int)lang).ToString()));
             }
             else
             {
-                lastMccAndMncElement.Value = ((int)lang).ToString();
+                languageElement.Value = ((int)lang).ToString();
             }
             configurationXml.Save(CONFIG_FILE_NAME);
         }

@@ -200,7 +200,7 @@ namespace Logic.GPS
             {
                 NumberDecimalSeparator = "."
             };
-            double fotAltitude = double.Parse(altitude, nfi);
+            double altitudeValue = double.Parse(altitude, nfi);
 
             double feetPerMeter = 3.3;
             string unit = string.Empty;
@@ -211,15 +211,15 @@ namespace Logic.GPS
             }
             else
             {
-                fotAltitude = fotAltitude * feetPerMeter;
+                altitudeValue = altitudeValue * feetPerMeter;
                 unit = " ft";
             }
 
             // ToString uses the current culture, so a comma separator is turned back into ".". For
             // example, "1234,5" becomes "1234.5".
-            altitude = fotAltitude.ToString();
+            altitude = altitudeValue.ToString();
             altitude = altitude.Replace(',', '.');
-            return altitude.ToString() + unit;
+            return altitude + unit;
         }
 
         private string FormatSpeed(string speedInKnots)
@@ -259,25 +259,25 @@ namespace Logic.GPS
             {
                 NumberDecimalSeparator = "."
             };
-            double valueToAdd = 10;
-            double feetPerMeter = 10 * 3.28; 
+            double metersPerHdop = 10;
+            double feetPerHdop = 10 * 3.28; 
 
-            double yard = double.Parse(horizontalDilution, nfi);
+            double hdop = double.Parse(horizontalDilution, nfi);
             string unit = string.Empty;
             if (RegionInfo.CurrentRegion.IsMetric)
             {
-                yard = yard * valueToAdd;
+                hdop = hdop * metersPerHdop;
                 unit = " m";
             }
             else
             {
-                yard = yard * feetPerMeter;
+                hdop = hdop * feetPerHdop;
                 unit = " ft";
             }
 
-            horizontalDilution = yard.ToString();
+            horizontalDilution = hdop.ToString();
             horizontalDilution = horizontalDilution.Replace(',', '.');
-            return horizontalDilution.ToString() + unit;
+            return horizontalDilution + unit;
         } 
 
         private string FormatNumberOfSatellites(string numberOfSatelites)

@@ -15,13 +15,13 @@ namespace Logic.Sms.Coding
         /// The Hashset contains 8-bits values that can not be coded among the
         /// 7-bits values as described in [GSM TS 23.038 7.1.2.2].
         /// </summary>
-        private HashSet<int> ascii8ToGsm7Bits = new HashSet<int>();
+        private HashSet<int> nonGsm7Values = new HashSet<int>();
         public SmsCodingHelper()
         {
             InitializeAsciiHelper();
         }
         /// <summary>
-        /// initialize the hashset <c>ascii8ToGsm7Bits</c>,which contains 8-bits 
+        /// initialize the hashset <c>nonGsm7Values</c>,which contains 8-bits 
         /// values that can not be coded with 7bits.
         /// </summary>
         private void InitializeAsciiHelper()
@@ -32,25 +32,25 @@ namespace Logic.Sms.Coding
                 AddRangeToAsciiHelper(0x0000, 0x0009);
                 // Single values sit between ranges because their neighbours, such as 0x000a and
                 // 0x000c, must stay out of the set.
-                ascii8ToGsm7Bits.Add(0x000b);
+                nonGsm7Values.Add(0x000b);
                 AddRangeToAsciiHelper(0x000e, 0x001F);
-                ascii8ToGsm7Bits.Add(0x007f);
-                ascii8ToGsm7Bits.Add(0x0081);
+                nonGsm7Values.Add(0x007f);
+                nonGsm7Values.Add(0x0081);
                 AddRangeToAsciiHelper(0x0085, 0x0089);
                 AddRangeToAsciiHelper(0x008d, 0x0090);
-                ascii8ToGsm7Bits.Add(0x0099);
-                ascii8ToGsm7Bits.Add(0x009d);
-                ascii8ToGsm7Bits.Add(0x009e);
-                ascii8ToGsm7Bits.Add(0x00a9);
-                ascii8ToGsm7Bits.Add(0x00aa);
-                ascii8ToGsm7Bits.Add(0x00ac);
+                nonGsm7Values.Add(0x0099);
+                nonGsm7Values.Add(0x009d);
+                nonGsm7Values.Add(0x009e);
+                nonGsm7Values.Add(0x00a9);
+                nonGsm7Values.Add(0x00aa);
+                nonGsm7Values.Add(0x00ac);
                 AddRangeToAsciiHelper(0x00ae, 0x00b1);
                 AddRangeToAsciiHelper(0x00b6, 0x00b8);
-                ascii8ToGsm7Bits.Add(0x00ba);
+                nonGsm7Values.Add(0x00ba);
                 AddRangeToAsciiHelper(0x00bc, 0x00be);
-                ascii8ToGsm7Bits.Add(0x00de);
-                ascii8ToGsm7Bits.Add(0x00f0);
-                ascii8ToGsm7Bits.Add(0x00fe);
+                nonGsm7Values.Add(0x00de);
+                nonGsm7Values.Add(0x00f0);
+                nonGsm7Values.Add(0x00fe);
             }
             catch (Exception e)
             {
@@ -62,7 +62,7 @@ namespace Logic.Sms.Coding
             }
         }
         /// <summary>
-        /// Add a range of <c>int</c> to the <c>ascii8ToGsm7Bits</c> <br/>
+        /// Add a range of <c>int</c> to the <c>nonGsm7Values</c> <br/>
         /// </summary>
         /// <param name="start">The start of the range</param>
         /// <param name="stop">The end of the range</param>
@@ -71,7 +71,7 @@ namespace Logic.Sms.Coding
             // The bounds are inclusive: (0x000e, 0x001F) adds 18 values, from 0x0e through 0x1f.
             for (int i = start; i <= stop; i++)
             {
-                ascii8ToGsm7Bits.Add(i);
+                nonGsm7Values.Add(i);
             }
         }
         /// <summary>
@@ -85,7 +85,7 @@ namespace Logic.Sms.Coding
             // Membership means the value cannot be coded in 7 bits, so the result is the negation
             // of Contains: any value not listed, including negatives and values above 0xFF, counts
             // as 7-bit codable.
-            if (!ascii8ToGsm7Bits.Contains(character))
+            if (!nonGsm7Values.Contains(character))
             {
                 b = true;
             }
