@@ -281,9 +281,10 @@ namespace Logic.Objects
                 {
                     m_isAutoConnectOn = value;
 
-                    // The warning is shown only while settings tab 4 is selected. Sets that come
-                    // from module reads or defaults while another tab is shown do not prompt.
-                    if (m_isAutoConnectOn == true && WMManager.Instance().SelectedSettingsTab == 4)
+                    // The warning is shown only while the Connection settings tab is selected. Sets
+                    // that come from module reads or defaults while another tab is shown do not
+                    // prompt.
+                    if (m_isAutoConnectOn == true && WMManager.Instance().SelectedSettingsTab == (int)Enums.SettingTabs.Connection)
                     {
                         MessageBoxResult result = MessageBox.Show(Message.MessageBoxAutoConnectOnStartupWarningText, Message.MessageBoxAutoConnectOnStartupWarningHeader, MessageBoxButtons.OKCancel, MessageBoxImage.Warning, MessageBoxIcon.WM, 500, 180);
 
@@ -336,7 +337,7 @@ namespace Logic.Objects
                 {
                     m_isAutoConnectAfterSleepOn = value;
 
-                    if (m_isAutoConnectAfterSleepOn == true && WMManager.Instance().SelectedSettingsTab == 4)
+                    if (m_isAutoConnectAfterSleepOn == true && WMManager.Instance().SelectedSettingsTab == (int)Enums.SettingTabs.Connection)
                     {
                         MessageBoxResult result = MessageBox.Show(Message.MessageBoxAutoConnectAfterSleepOnWarningText, Message.MessageBoxAutoConnectAfterSleepOnWarningHeader, MessageBoxButtons.OKCancel, MessageBoxImage.Warning, MessageBoxIcon.WM, 500, 180);
 
@@ -559,12 +560,12 @@ namespace Logic.Objects
                     // Keeps IsRatRecentlyChanged true for 5 seconds after a RAT change and then
                     // clears it. This is the window in which the Connect/Disconnect button stays
                     // disabled.
-                    Thread resetCount = new Thread(() =>
+                    Thread clearRatChangedThread = new Thread(() =>
                     {
                         Thread.Sleep(TimeSpan.FromSeconds(5));
                         IsRatRecentlyChanged = false;
                     });
-                    resetCount.Start();
+                    clearRatChangedThread.Start();
                 }
        
 

@@ -32,9 +32,8 @@ namespace Logic.Objects
         {
             // Stores only the tick count, so DateTimeKind is not kept; a reloaded value is
             // Unspecified.
-            XElement xe = new XElement("DeliveryReport",
+            return new XElement("DeliveryReport",
                                         new XElement("TimeStamp", TimeStamp.Ticks));
-            return xe;
         }
     }
 }

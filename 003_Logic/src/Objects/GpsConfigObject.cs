@@ -194,8 +194,8 @@ namespace Logic.Objects
                 if (SelectedGpsMode == GPSMode.GPS_MODE_MSA && GuiFixInterval == GpsIntervalState.FixInterval1)
                 {
                     GuiFixInterval = GpsIntervalState.FixInterval2;
-                    m_fixIntervalTabSavedValues["GpsFixInterval"] = 2;
-                    GpsFixInterval = 2;
+                    m_fixIntervalTabSavedValues["GpsFixInterval"] = (int)GpsIntervalState.FixInterval2;
+                    GpsFixInterval = (int)GpsIntervalState.FixInterval2;
                 }
 
                 OnPropertyChanged("IsStandaloneSelected");
@@ -244,8 +244,8 @@ namespace Logic.Objects
                 if (SelectedGpsMode == GPSMode.GPS_MODE_MSA && GuiFixInterval == GpsIntervalState.FixInterval1)
                 {
                     GuiFixInterval = GpsIntervalState.FixInterval2;
-                    m_fixIntervalTabSavedValues["GpsFixInterval"] = 2;
-                    GpsFixInterval = 2;
+                    m_fixIntervalTabSavedValues["GpsFixInterval"] = (int)GpsIntervalState.FixInterval2;
+                    GpsFixInterval = (int)GpsIntervalState.FixInterval2;
                 }
                 OnPropertyChanged("IsSuplSelected");
                 cashedIntervals = null;
@@ -498,8 +498,7 @@ namespace Logic.Objects
         {
             get
             {
-                Boolean result = !(SelectedGpsMode == (GPSMode)m_modeTabDefaultValues["SelectedGpsMode"]);
-                return result;
+                return !(SelectedGpsMode == (GPSMode)m_modeTabDefaultValues["SelectedGpsMode"]);
             }
         }
 
@@ -507,8 +506,7 @@ namespace Logic.Objects
         {
             get
             {
-                Boolean result = !(GuiFixInterval == (GpsIntervalState)m_fixIntervalTabDefaultValues["GpsFixInterval"]);
-                return result;
+                return !(GuiFixInterval == (GpsIntervalState)m_fixIntervalTabDefaultValues["GpsFixInterval"]);
             }
         }
 

@@ -123,8 +123,7 @@ namespace Logic.Objects
         public bool DeletePost(PhoneBookPostObject post)
         {
             post.EndEdit();
-            bool success = m_thePhoneBook.Remove(post);
-            return success;
+            return m_thePhoneBook.Remove(post);
         }
 
         /// <summary>
@@ -319,7 +318,7 @@ namespace Logic.Objects
         /// <summary>
         /// Not called in the shown code; any other sort order leaves the sequence as given.
         /// </summary>
-        private IEnumerable<PhoneBookPostObject> sortSmsList(IEnumerable<PhoneBookPostObject> res)
+        private IEnumerable<PhoneBookPostObject> sortPhoneBookList(IEnumerable<PhoneBookPostObject> res)
         {
             switch (SortOrder)
             {

@@ -459,25 +459,18 @@ namespace Logic.Objects
             set { m_home = value; OnPropertyChanged("HomeNumberIsSelected"); }
         }
 
-        private Boolean m_work;
-        /// <summary>
-        /// Backed by the field named m_work; the field names are swapped against the properties, so
-        /// match them by property name when editing.
-        /// </summary>
+        private Boolean m_otherNumberIsSelected;
         public Boolean OtherNumberIsSelected
         {
-            get { return m_work; }
-            set { m_work = value; OnPropertyChanged("OtherNumberIsSelected"); }
+            get { return m_otherNumberIsSelected; }
+            set { m_otherNumberIsSelected = value; OnPropertyChanged("OtherNumberIsSelected"); }
         }
 
-        private Boolean m_other;
-        /// <summary>
-        /// Backed by the field named m_other.
-        /// </summary>
+        private Boolean m_workNumberIsSelected;
         public Boolean WorkNumberIsSelected
         {
-            get { return m_other; }
-            set { m_other = value; OnPropertyChanged("WorkNumberIsSelected"); }
+            get { return m_workNumberIsSelected; }
+            set { m_workNumberIsSelected = value; OnPropertyChanged("WorkNumberIsSelected"); }
         }
 
         /// <summary>

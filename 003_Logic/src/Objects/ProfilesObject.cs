@@ -358,7 +358,7 @@ namespace Logic.Objects
             if (customProfile.staticIP != null)
                 customProfile.staticIP = customProfile.staticIP.Replace(" ", ""); //Remove any whitespaces
 
-            Profile added = new Profile()
+            Profile deviceProfile = new Profile()
             {
                 id = customProfile.ID,
                 name = customProfile.Name,
@@ -376,11 +376,11 @@ namespace Logic.Objects
             {
                 // AddProfile reports its status through ret and returns the new ID. Storing that
                 // ID means later saves of this profile go through ModifyProfile.
-                customProfile.ID = m_wmCore.AddProfile(added, ref ret);
+                customProfile.ID = m_wmCore.AddProfile(deviceProfile, ref ret);
             }
             else
             {
-                ret = m_wmCore.ModifyProfile(added);
+                ret = m_wmCore.ModifyProfile(deviceProfile);
             }
             if (ret == 0)
             {
@@ -669,8 +669,7 @@ namespace Logic.Objects
                 // This must be set before SetProfile, or SetProfile would send 0 instead of the
                 // chosen ID.
                 ChoseProfileManual = true; //Since we've choosen one it should be set to true
-                bool returnValue = SetProfile(cp);
-                return returnValue;
+                return SetProfile(cp);
             }
 
             MessageBox.Show(m_message.ChooseProfile,
@@ -766,11 +765,10 @@ namespace Logic.Objects
             {
                 // mccAndMnc is the MCC followed by the padded MNC. For example, MCC 240 with MNC 1
                 // gives "24001", or "240001" when the row is marked three-digit.
-                string mnc = mccAndMnc;
                 foreach (int configMnc in profile.MNCs)
                 {
-                    string tMnc = profile.MCC + MncString(configMnc, profile.HasThreeDigitMNC);
-                    if (mnc.Equals(tMnc))
+                    string profileMccAndMnc = profile.MCC + MncString(configMnc, profile.HasThreeDigitMNC);
+                    if (mccAndMnc.Equals(profileMccAndMnc))
                         foundMatchProfiles.Add(profile);
                 }
             }
@@ -799,13 +797,13 @@ namespace Logic.Objects
             }
         }
 
-        private string MncString(int mnc, bool p)
+        private string MncString(int mnc, bool hasThreeDigitMnc)
         {
             string mncString = mnc.ToString();
 
             // Left-pads with zeros to 3 or 2 digits; longer values are left as they are. For
             // example, 5 gives "005" or "05".
-            for (int Idx = (p ? 3 : 2); mncString.Length < Idx; mncString = "0" + mncString) ;
+            for (int targetLength = (hasThreeDigitMnc ? 3 : 2); mncString.Length < targetLength; mncString = "0" + mncString) ;
             return mncString;
         }
 

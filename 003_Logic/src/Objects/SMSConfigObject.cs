@@ -128,13 +128,13 @@ namespace Logic.Objects
         /// </summary>
         private void Initialize()
         {
-            SMSConfigObject obj2 = this.m_dataSource.ReadConfiguration();
-            this.Wm5SmsPhoneBookSync = obj2.wm5SmsPhoneBookSync;
+            SMSConfigObject savedConfig = this.m_dataSource.ReadConfiguration();
+            this.Wm5SmsPhoneBookSync = savedConfig.wm5SmsPhoneBookSync;
             if (!this.m_savedConfigValues.ContainsKey("Wm5SmsPhoneBookSync"))
             {
                 this.m_savedConfigValues.Add("Wm5SmsPhoneBookSync", this.wm5SmsPhoneBookSync);
             }
-            this.LongSmsSupportInitialized = obj2.longSmsSupportInitialized;
+            this.LongSmsSupportInitialized = savedConfig.longSmsSupportInitialized;
             if (!this.m_savedConfigValues.ContainsKey("LongSmsSupportInitialized"))
             {
                 this.m_savedConfigValues.Add("LongSmsSupportInitialized", this.longSmsSupportInitialized);
@@ -329,8 +329,7 @@ namespace Logic.Objects
             m_UseCustomDataPathApplied = this.UseCustomDataPath;
             if (pathHasChanged)
             {
-                SMSManager manager = SMSManager.Instance();
-                manager.UpdateSmsDataBasePath();
+                SMSManager.Instance().UpdateSmsDataBasePath();
             }
             SMSConfig config = new SMSConfig {
                 serviceCenter = (string) this.m_savedConfigValues["ServiceCenter"],
@@ -381,8 +380,8 @@ namespace Logic.Objects
         {
             if (this.UseSIMServiceCenterNumber)
             {
-                int num = 0;
-                SMSConfig config = this.m_wmCore.SetSMSDefaultConfig(out num);
+                int status = 0;
+                SMSConfig config = this.m_wmCore.SetSMSDefaultConfig(out status);
                 this.ServiceCenter = config.serviceCenter;
                 this.OnPropertyChanged("ServiceCenter");
             }
@@ -507,36 +506,36 @@ namespace Logic.Objects
         /// </summary>
         private void GetSavedConfigTabSettings()
         {
-            SMSConfigObject obj2 = this.m_dataSource.ReadConfiguration();
-            this.ValidityPeriod = obj2.ValidityPeriod;
-            this.ConnectionType = obj2.ConnectionType;
-            this.ShowClassZeroSMS = obj2.ShowClassZeroSMS;
+            SMSConfigObject savedConfig = this.m_dataSource.ReadConfiguration();
+            this.ValidityPeriod = savedConfig.ValidityPeriod;
+            this.ConnectionType = savedConfig.ConnectionType;
+            this.ShowClassZeroSMS = savedConfig.ShowClassZeroSMS;
             // Clamps the stored length into the range of ConcatenatedRange. For example, 15
             // becomes 10 and 0 becomes 1.
-            if (obj2.MaxConcatenated > 10)
+            if (savedConfig.MaxConcatenated > 10)
             {
                 this.MaxConcatenated = 10;
             }
-            else if (obj2.MaxConcatenated < 1)
+            else if (savedConfig.MaxConcatenated < 1)
             {
                 this.MaxConcatenated = 1;
             }
             else
             {
-                this.MaxConcatenated = obj2.MaxConcatenated;
+                this.MaxConcatenated = savedConfig.MaxConcatenated;
             }
-            this.UseCustomDataPath = obj2.UseCustomDataPath;
+            this.UseCustomDataPath = savedConfig.UseCustomDataPath;
             // The loaded path and box become both the applied and the edit ones, so no path change
             // is reported right after loading.
-            m_SmsDataPath = obj2.SmsDataPath;
-            m_UseCustomDataPathApplied = obj2.UseCustomDataPath;
+            m_SmsDataPath = savedConfig.SmsDataPath;
+            m_UseCustomDataPathApplied = savedConfig.UseCustomDataPath;
             this.SmsDataPath = m_SmsDataPath;
             int status = 0;
             SMSConfig config = this.m_wmCore.GetSMSConfig(out status);
             // The device values are used only when the device call reports a non-zero status.
             if (status != 0)
             {
-                if ((obj2.ValidityPeriod == 0) || obj2.ValidityPeriod.Equals("new") || obj2.ValidityPeriod.Equals(string.Empty))
+                if ((savedConfig.ValidityPeriod == 0) || savedConfig.ValidityPeriod.Equals("new") || savedConfig.ValidityPeriod.Equals(string.Empty))
                 {
                     this.ValidityPeriod = config.validityPeriod;
                     this.ConnectionType = config.connectionType;
@@ -550,17 +549,17 @@ namespace Logic.Objects
         /// </summary>
         private void GetSavedSendTabSettings()
         {
-            SMSConfigObject obj2 = this.m_dataSource.ReadConfiguration();
-            this.DeliveryReport = obj2.DeliveryReport;
-            this.RequestReply = obj2.RequestReply;
-            this.AutoRetrySending = obj2.AutoRetrySending;
-            this.IncludeSMSBodyInReply = obj2.IncludeSMSBodyInReply;
+            SMSConfigObject savedConfig = this.m_dataSource.ReadConfiguration();
+            this.DeliveryReport = savedConfig.DeliveryReport;
+            this.RequestReply = savedConfig.RequestReply;
+            this.AutoRetrySending = savedConfig.AutoRetrySending;
+            this.IncludeSMSBodyInReply = savedConfig.IncludeSMSBodyInReply;
             int status = 0;
             SMSConfig config = this.m_wmCore.GetSMSConfig(out status);
             if (status != 0)
             {
-                bool deliveryReport = obj2.DeliveryReport;
-                if (deliveryReport.Equals("new") || obj2.DeliveryReport.Equals(string.Empty))
+                bool deliveryReport = savedConfig.DeliveryReport;
+                if (deliveryReport.Equals("new") || savedConfig.DeliveryReport.Equals(string.Empty))
                 {
                     this.DeliveryReport = config.deliveryReport;
                     this.RequestReply = config.requestReply;
@@ -570,11 +569,11 @@ namespace Logic.Objects
 
         private void GetSavedReceiveTabSettings()
         {
-            SMSConfigObject obj2 = this.m_dataSource.ReadConfiguration();
-            this.PlaySoundOnNewSMS = obj2.PlaySoundOnNewSMS;
-            this.ShowAnimationOnNewSMS = obj2.ShowAnimationOnNewSMS;
-            this.UseCustomSound = obj2.UseCustomSound;
-            this.NewSMSSoundPath = obj2.NewSMSSoundPath;
+            SMSConfigObject savedConfig = this.m_dataSource.ReadConfiguration();
+            this.PlaySoundOnNewSMS = savedConfig.PlaySoundOnNewSMS;
+            this.ShowAnimationOnNewSMS = savedConfig.ShowAnimationOnNewSMS;
+            this.UseCustomSound = savedConfig.UseCustomSound;
+            this.NewSMSSoundPath = savedConfig.NewSMSSoundPath;
         }
 
         /// <summary>
@@ -583,9 +582,9 @@ namespace Logic.Objects
         /// </summary>
         private void GetSavedNumberTabSettings()
         {
-            SMSConfigObject obj2 = this.m_dataSource.ReadConfiguration();
-            this.ServiceCenter = obj2.ServiceCenter;
-            this.UseSIMServiceCenterNumber = obj2.UseSIMServiceCenterNumber;
+            SMSConfigObject savedConfig = this.m_dataSource.ReadConfiguration();
+            this.ServiceCenter = savedConfig.ServiceCenter;
+            this.UseSIMServiceCenterNumber = savedConfig.UseSIMServiceCenterNumber;
             int status = 0;
             SMSConfig config = this.m_wmCore.GetSMSConfig(out status);
             this.PhoneNumber = this.m_wmCore.GetMSISDN(out status);
@@ -593,7 +592,7 @@ namespace Logic.Objects
             {
                 // A missing, empty or "new" stored number falls back to the number reported by the
                 // device.
-                if (((obj2.ServiceCenter == null) || obj2.ServiceCenter.Equals("new")) || obj2.ServiceCenter.Equals(string.Empty))
+                if (((savedConfig.ServiceCenter == null) || savedConfig.ServiceCenter.Equals("new")) || savedConfig.ServiceCenter.Equals(string.Empty))
                 {
                     this.ServiceCenter = config.serviceCenter;
                 }
@@ -623,8 +622,8 @@ namespace Logic.Objects
             this.m_wmCore.GetSMSConfig(out status);
             this.SMSMemoryLeft = "";
             this.PhoneBookMemoryLeft = "";
-            SMSStorageStatus status2 = this.m_wmCore.GetSMSStorageStatus(out status);
-            this.SMSMemoryLeft = status2.nbrOfSMSOnSIM + "/" + status2.spaceOnSIM;
+            SMSStorageStatus storageStatus = this.m_wmCore.GetSMSStorageStatus(out status);
+            this.SMSMemoryLeft = storageStatus.nbrOfSMSOnSIM + "/" + storageStatus.spaceOnSIM;
             this.OnPropertyChanged("SMSMemoryLeft");
             this.OnPropertyChanged("PhoneBookMemoryLeft");
         }

@@ -230,17 +230,17 @@ namespace Logic.Objects
 
             }
             else {
-                int largestAsciiValue = 0;
+                int largestCharCode = 0;
 
                 // Reads the stored text, not the argument. Text sets the stored text before
                 // calling this, so the two are the same there.
                 if (m_smsContent.text.Length > 0) {
-                    largestAsciiValue = (int)m_smsContent.text.ToCharArray().Max();
+                    largestCharCode = (int)m_smsContent.text.ToCharArray().Max();
                 }
 
                 // Empty text counts as 8-bit only when Is7BitEncodable rejects it; the maximum
                 // stays 0.
-                if (largestAsciiValue < 256)
+                if (largestCharCode < 256)
                     format = MessageFormat.EightBit;
                 else {
                     format = MessageFormat.Unicode;
@@ -741,7 +741,7 @@ namespace Logic.Objects
         /// </summary>
         public XElement ToXmlElement(string nameOfTheElemente)
         {
-            XElement SMSXML = new XElement(nameOfTheElemente,
+            return new XElement(nameOfTheElemente,
                                         new XElement("ID", ID),
                                         new XElement("SIMIndex", SIMIndex),
                                         new XElement("DateTime", DateTime.Ticks),
@@ -758,7 +758,6 @@ namespace Logic.Objects
                                         new XElement("Status", ((int)Status).ToString()),
                                         Recivers.ToXmlElement()
                                        );
-            return SMSXML;
         }
 
         /// <summary>
@@ -813,33 +812,33 @@ namespace Logic.Objects
         internal bool UpdateStatus() {
             // Indexed by the numeric SMSStatus of each recipient, so any status value of 5 or
             // above would fall outside this array.
-            int[] statusesReference = new int[5];
-            int sendErrorReference = 0;
+            int[] statusCounts = new int[5];
+            int sendErrorCount = 0;
 
             for (int index = 0; index < 5; index++) {
-                statusesReference[index] = 0;
+                statusCounts[index] = 0;
             }
 
             foreach(SMSReciverObject reciver in Recivers.TheRecivers) {
-                statusesReference[(int)reciver.SMSStatus]++;
+                statusCounts[(int)reciver.SMSStatus]++;
 
                 if (!reciver.SendErrorCode.Equals(string.Empty)) {
-                    sendErrorReference++;
+                    sendErrorCount++;
                 }
             }
 
             // With no recipients the sent count equals zero recipients, so the message becomes
             // sent. Otherwise one unsent recipient is enough to make it unsent.
-            if (statusesReference[(int)SMSStatus.SOLDAFEN_SMS_STATUS_SENT] == Recivers.TheRecivers.Count) {
+            if (statusCounts[(int)SMSStatus.SOLDAFEN_SMS_STATUS_SENT] == Recivers.TheRecivers.Count) {
                 SMSStatus = SMSStatus.SOLDAFEN_SMS_STATUS_SENT;
             }
-            else if (statusesReference[(int)SMSStatus.SOLDAFEN_SMS_STATUS_UNSENT] > 0) {
+            else if (statusCounts[(int)SMSStatus.SOLDAFEN_SMS_STATUS_UNSENT] > 0) {
                 SMSStatus = SMSStatus.SOLDAFEN_SMS_STATUS_UNSENT;
             }
 
             // True only when every recipient has a send error code, which is also true when there
             // are no recipients.
-            return (sendErrorReference == Recivers.TheRecivers.Count);
+            return (sendErrorCount == Recivers.TheRecivers.Count);
         }
 
         public bool IsAlfaNumericSender() {

@@ -61,10 +61,10 @@ namespace Logic.Objects
                 // raises no change events, so the view is refreshed only by raising SearchResult.
                 CollectionViewSource searchCollection = new CollectionViewSource();
                 searchCollection.Source = m_result;
-                PropertyGroupDescription groupByCustomerDescription = new PropertyGroupDescription("Type");
+                PropertyGroupDescription groupByTypeDescription = new PropertyGroupDescription("Type");
                 // Messages group under their status text, and contacts and groups each under their
                 // own heading.
-                searchCollection.GroupDescriptions.Add(groupByCustomerDescription);
+                searchCollection.GroupDescriptions.Add(groupByTypeDescription);
 
                 return searchCollection;
             }

@@ -37,12 +37,12 @@ namespace Logic.Objects
                     {
                         // An *ESTKMENU line with two colons carries its fields after the second
                         // colon, and every other header carries them after the first.
-                        var textLine = info[0].Equals("*ESTKMENU") && info.Length == 3
+                        var fields = info[0].Equals("*ESTKMENU") && info.Length == 3
                                            ? info[2].Trim().Split(seperator2)
                                            : info[1].Trim().Split(seperator2);
                         // A header with no comma-separated fields is ignored and keeps any menu
                         // already being collected.
-                        if (textLine.Length <= 1)
+                        if (fields.Length <= 1)
                         {
                             return;
                         }
@@ -53,8 +53,7 @@ namespace Logic.Objects
                         {
                             // The message text is the fourth field, so a display line with fewer
                             // than four fields throws and ends up in the log below.
-                            var str = textLine[3];
-                            DisplayRecived(str);
+                            DisplayRecived(fields[3]);
                             mNbrOfRowsInMenu = -1;
                             mType = SimToolkitUnsolicitedType.Unknown;
                             mTitle = "";
@@ -64,11 +63,11 @@ namespace Logic.Objects
 
                         // A second field of "0" means the title is plain text, and any other value
                         // means it is hex-coded UTF-16.
-                        mTitle = textLine[1].Equals("0") ? textLine[0] : FormatString(textLine[0]);
+                        mTitle = fields[1].Equals("0") ? fields[0] : DecodeHexUtf16(fields[0]);
 
                         // This row count decides how many of the following lines without a "*" are
                         // read as entries. A count of zero or less makes those lines be ignored.
-                        mNbrOfRowsInMenu = Int32.Parse(textLine[2]);
+                        mNbrOfRowsInMenu = Int32.Parse(fields[2]);
                         mMenu = new List<ToolkitMenuItem>();
                     }
                     return;
@@ -84,7 +83,7 @@ namespace Logic.Objects
                     // "1".
                     var shouldFormat = (values.Length == 3 && values[2].Equals("1"));
 
-                    menu.Name = shouldFormat ? FormatString(values[1]) : values[1];
+                    menu.Name = shouldFormat ? DecodeHexUtf16(values[1]) : values[1];
 
                     mMenu.Add(menu);
 
@@ -147,9 +146,9 @@ namespace Logic.Objects
             return "AT*ESTKMENU?\r\n";
         }
 
-        private SimToolkitUnsolicitedType CastHeaderToType(string p)
+        private SimToolkitUnsolicitedType CastHeaderToType(string header)
         {
-            switch (p)
+            switch (header)
             {
                 case "*ESTKSMENU" :
                 case "*ESTKMENU"  :
@@ -174,7 +173,7 @@ namespace Logic.Objects
         /// </summary>
         /// <param name="str">The HEX-value-string to be converted.</param>
         /// <returns></returns>
-        private string FormatString(string str)
+        private string DecodeHexUtf16(string str)
         {
             // Every two hex digits make one byte. For "0041" this gives 2 bytes, swapped to 41 00,
             // which decodes to "A". A trailing odd digit is dropped.

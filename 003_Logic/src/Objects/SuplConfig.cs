@@ -289,9 +289,8 @@ namespace Logic.Objects
 
             // Every public property's change is raised, because a struct swap can change any of
             // them.
-            var d = TypeDescriptor.GetProperties(this);
             IEnumerable<string> names =
-                from PropertyDescriptor property in d
+                from PropertyDescriptor property in TypeDescriptor.GetProperties(this)
                 select property.DisplayName;
             foreach (string name in names) {
                 OnPropertyChanged(name);

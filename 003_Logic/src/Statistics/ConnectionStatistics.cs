@@ -357,8 +357,7 @@ namespace Logic.Statistics
             // Days are folded into hours, so 90,000,000 ms shows as "25:00:00" instead of wrapping
             // at 24.
             int hours = ts.Days * 24 + ts.Hours;
-            string s = hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
-            return s;
+            return hours.ToString("00") + ":" + ts.Minutes.ToString("00") + ":" + ts.Seconds.ToString("00");
         }
         private string GetFormatedByteRates(ulong byteRate)
         {
@@ -387,32 +386,31 @@ namespace Logic.Statistics
         }
         private string GetFormatedBytes(ulong bytes)
         {
-            string rateText = WMMessage.Instance().ConnectionStatisticsZeroBytes;
+            string bytesText = WMMessage.Instance().ConnectionStatisticsZeroBytes;
             // Thresholds are powers of 1000: 1,500,000 bytes is shown as 1.5 with the megabyte
             // label.
             if (bytes < cKiloByte)
             {
-                rateText = bytes + " " + WMMessage.Instance().ConnectionStatisticsBytes;
+                bytesText = bytes + " " + WMMessage.Instance().ConnectionStatisticsBytes;
             }
             else if (bytes < cMegaByte)
             {
-                rateText = FormatStatisticsString(bytes, cKiloByte, 1) + " " + WMMessage.Instance().ConnectionStatisticsKiloBytes;
+                bytesText = FormatStatisticsString(bytes, cKiloByte, 1) + " " + WMMessage.Instance().ConnectionStatisticsKiloBytes;
             }
             else if (bytes < cGigaByte)
             {
-                rateText = FormatStatisticsString(bytes, cMegaByte, 1) + " " + WMMessage.Instance().ConnectionStatisticsMegaBytes;
+                bytesText = FormatStatisticsString(bytes, cMegaByte, 1) + " " + WMMessage.Instance().ConnectionStatisticsMegaBytes;
             }
             else
             {
-                rateText = FormatStatisticsString(bytes, cGigaByte, 1) + " " + WMMessage.Instance().ConnectionStatisticsGigaBytes;
+                bytesText = FormatStatisticsString(bytes, cGigaByte, 1) + " " + WMMessage.Instance().ConnectionStatisticsGigaBytes;
             }
-            return rateText;
+            return bytesText;
         }
         private static string FormatStatisticsString(ulong bytes, double div, int decimals)
         {
             // Rounds to the given decimals and prints with the current culture's separator.
-            string s = (Math.Round(bytes / div, decimals)).ToString();
-            return s;
+            return (Math.Round(bytes / div, decimals)).ToString();
         }
 
         private class HistoryRecord
@@ -490,8 +488,8 @@ namespace Logic.Statistics
             }
             // Both the week and month cut-offs are measured from this epoch using local
             // DateTime.Now, so they follow local clock time.
-            DateTime test = new DateTime(1970, 1, 1);
-            TimeSpan ts = DateTime.Now - test;
+            DateTime epoch = new DateTime(1970, 1, 1);
+            TimeSpan ts = DateTime.Now - epoch;
             // Seconds since 1970 minus 604,800 gives the week cut-off, compared against record
             // StartTime, so StartTime must be in seconds too.
             ulong weekStartTime = (ulong)(ts.TotalSeconds - TimeSpan.FromDays(7).TotalSeconds);
