@@ -60,7 +60,7 @@ namespace GPSUtility
                     if (localByName.Length > 0)
                     {
                         IntPtr MainWindowHandle = Array.Find(localByName, p => p.Id != Process.GetCurrentProcess().Id).MainWindowHandle;
-                        Logic.WinAPI.Calls.ShowWindow(MainWindowHandle, 1);
+                        Logic.WinAPI.Calls.ShowWindow(MainWindowHandle, Logic.WinAPI.Define.SW_SHOWNORMAL);
                         Logic.WinAPI.Calls.SetForegroundWindow(MainWindowHandle);
                     }
                 }

@@ -1,6 +1,7 @@
 using Calvalin.SOLDAFEN.Debug;
 using Logic;
 using Logic.Common;
+using Logic.Enums;
 using Logic.WinAPI;
 using Logic.WinAPI.Definitions;
 using System;
@@ -75,7 +76,7 @@ namespace GPSUtility
                 // SUPL notifications and one for certificate events.
                 SuplNotifyControl.Content = new SuplNotificationUserControl(m_gpsManager.NotificationEventHandler, m_gpsManager);
                 CertNotifyControl.Content = new SuplNotificationUserControl(m_gpsManager.CertificatEventHandler, m_gpsManager);
-                m_gpsManager.SelectedGuiTab = 0;
+                m_gpsManager.SelectedGuiTab = (int)GPSGuiTabs.Status;
 
                 m_gpsManager.PropertyChanged += new PropertyChangedEventHandler(OnPropertyChanged);
                 m_initialized = true;

@@ -7,6 +7,7 @@ using System.Windows.Input;
 using Calvalin.SOLDAFEN.Debug;
 using Logic;
 using Logic.Common;
+using Logic.Enums;
 using Logic.Objects;
 using System.Windows.Threading;
 using System.Threading;
@@ -83,7 +84,7 @@ namespace GPSUtility
             //Windows is about to change mode (suspend or hybernate)
             Microsoft.Win32.SystemEvents.PowerModeChanged += new Microsoft.Win32.PowerModeChangedEventHandler(OnPowerModeChanged);
             
-            m_gpsManager.SelectedGuiTab = 0;
+            m_gpsManager.SelectedGuiTab = (int)GPSGuiTabs.Status;
             SoldafenDbg.Logg(Severity.DEBUG, Block.GPSM, "GPSManager.Window.Loaded", "GPS Main Window Loaded, Init GpsManager Done.");
         }
 

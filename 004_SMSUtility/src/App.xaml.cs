@@ -61,9 +61,9 @@ namespace SMSUtility
 			{
 				SoldafenDbg.Logg(Severity.INFO, Block.SYSTEM, "SMSUtility.Main", "SMSUtility already Started");
 				IsProcessOwnerProcessUser();
-				IntPtr p = Array.Find(runningProcesses, r => r.Id != Process.GetCurrentProcess().Id).MainWindowHandle;
-				Calls.ShowWindow(p, 1);
-				Calls.SetForegroundWindow(p);
+				IntPtr mainWindowHandle = Array.Find(runningProcesses, r => r.Id != Process.GetCurrentProcess().Id).MainWindowHandle;
+				Calls.ShowWindow(mainWindowHandle, Define.SW_SHOWNORMAL);
+				Calls.SetForegroundWindow(mainWindowHandle);
 			}
 			else
 			{
@@ -94,7 +94,7 @@ namespace SMSUtility
 			string name = string.Empty;
 			string domain = string.Empty;
 			string ownerName = string.Empty;
-			string user = System.Security.Principal.WindowsIdentity.GetCurrent().Name.ToString();
+			string user = System.Security.Principal.WindowsIdentity.GetCurrent().Name;
 
             SmsMessage smsMessage = SmsMessage.Instance();
 			bool userOwnProcess = false;

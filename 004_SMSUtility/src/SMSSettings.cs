@@ -24,7 +24,7 @@ namespace SMSUtility
       // Setting Content replaces the ContentControl declared in XAML, so ConfigurationTabContent
       // is no longer in the tree.
       this.Content = p_dialogContent;
-      this.Closed += new EventHandler(DialogWindow_Closed);
+      this.Closed += new EventHandler(SMSSettings_Closed);
     }
 
     /// <summary>
@@ -32,7 +32,7 @@ namespace SMSUtility
     /// </summary>
     /// <param name="sender">The source of the event.</param>
     /// <param name="e">The <see cref="System.EventArgs"/> instance containing the event data.</param>
-    private void DialogWindow_Closed(object sender, EventArgs e)
+    private void SMSSettings_Closed(object sender, EventArgs e)
     {
       // Every close, however triggered, calls RejectPopUpChanges, so pending popup edits are
       // discarded. Configuration can be null, so it is checked first.

@@ -11,6 +11,7 @@ namespace SMSUtility
 	using System.Windows.Threading;
 	using Logic;
 	using Logic.Common;
+	using Logic.Enums;
 	using Logic.Events;
 	using SMSUtility.UserControls;
 
@@ -32,7 +33,7 @@ namespace SMSUtility
 			InitializeComponent();
 			m_smsManager = p_smsManager;
 			this.DataContext = m_smsManager;
-			this.Loaded += new RoutedEventHandler(Window1_Loaded);
+			this.Loaded += new RoutedEventHandler(SmsMainUserControl_Loaded);
 			this.CommandBindings.Add(new CommandBinding(HelpCommand.HelpPressed, this.OnHelpPressedHandler));
 			// The init animation runs from construction until AfterInit stops it.
 			m_initAnimation = this.Resources["InitializingAnimation"] as Storyboard;
@@ -57,7 +58,7 @@ namespace SMSUtility
 		/// </summary>
 		/// <param name="sender">The source of the event.</param>
 		/// <param name="e">The <see cref="System.Windows.RoutedEventArgs"/> instance containing the event data.</param>
-		private void Window1_Loaded(object sender, RoutedEventArgs e)
+		private void SmsMainUserControl_Loaded(object sender, RoutedEventArgs e)
 		{
 			// m_isInitialized is set only inside AfterInit on the UI thread. A Loaded event before
 			// that point starts another init thread.
@@ -104,7 +105,7 @@ namespace SMSUtility
 				singelSMSContent.Content = new ViewMessageControl(m_smsManager);
 				newSMSContent.Content = new NewSMSControl(m_smsManager);
 				// SelectedTab and ShowSearchBox are set only after every child control exists.
-				m_smsManager.SelectedTab = 0;
+				m_smsManager.SelectedTab = (int)SMSGuiTabs.Messages;
                 m_smsManager.ShowSearchBox = true;
 				m_isInitialized = true;
 				m_initAnimation.Stop();

@@ -6,7 +6,6 @@ namespace SMSUtility
 	using System.Windows.Forms;
 	using System.Windows.Input;
 	using System.Windows.Media;
-	using System.Windows.Input;
 	using Logic;
 	using System.Threading;
 	using System.Windows.Threading;
@@ -77,14 +76,14 @@ namespace SMSUtility
 					classZeroSMSWindow.AllowsTransparency = true;
 					classZeroSMSWindow.Background = Brushes.Transparent;
 					classZeroSMSWindow.Topmost = true;
-					SMSUtility.UserControls.ViewClassZeroSMSControl content = new SMSUtility.UserControls.ViewClassZeroSMSControl(sms);
-					content.ClosePressed += new EventHandler((object o, EventArgs ea) =>
+					SMSUtility.UserControls.ViewClassZeroSMSControl classZeroSmsControl = new SMSUtility.UserControls.ViewClassZeroSMSControl(sms);
+					classZeroSmsControl.ClosePressed += new EventHandler((object o, EventArgs ea) =>
 					{
 						classZeroSMSWindow.Close();
 					});
-					classZeroSMSWindow.Height = content.Height;
-					classZeroSMSWindow.Width = content.Width;
-					classZeroSMSWindow.Content = content;
+					classZeroSMSWindow.Height = classZeroSmsControl.Height;
+					classZeroSMSWindow.Width = classZeroSmsControl.Width;
+					classZeroSMSWindow.Content = classZeroSmsControl;
 					classZeroSMSWindow.WindowStartupLocation = WindowStartupLocation.CenterScreen;
 					classZeroSMSWindow.ShowInTaskbar = false;
 					classZeroSMSWindow.Show();

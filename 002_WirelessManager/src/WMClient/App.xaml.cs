@@ -47,16 +47,16 @@ namespace WMClient
 				return Unblocker.Unblock(args[1], args[2]);
 			}
 
-			bool createdNew = true;
-			bool ownThis;
-			System.Threading.Mutex mutex = new System.Threading.Mutex(createdNew, "WirelessManagerMutex", out ownThis);
+			bool initiallyOwned = true;
+			bool createdNew;
+			System.Threading.Mutex mutex = new System.Threading.Mutex(initiallyOwned, "WirelessManagerMutex", out createdNew);
 
 			// The GCHandle keeps the mutex reachable until Run returns, so the GC cannot collect
 			// it while this instance is running.
 			System.Runtime.InteropServices.GCHandle mutexHandle = System.Runtime.InteropServices.GCHandle.Alloc(mutex);
 
 			// A second instance asks the running one to show its main window, then exits with 0.
-			if(!ownThis || !createdNew)
+			if(!createdNew || !initiallyOwned)
 			{
 				SoldafenDbg.Logg( Severity.INFORM, Block.BLOCK_FRAMEWORK, "WirelessManager.Main", "WirelessManager Already Started" );
 				try

@@ -12,7 +12,6 @@ using Logic.Enums;
 using Logic.Controls;
 using Logic.Events;
 using Logic.Objects;
-using MessageBoxx = System.Windows.Forms.MessageBox;
 using MessageBox = Logic.Controls.MessageBox;
 using Calvalin.SOLDAFEN.Debug;
 using Microsoft.Win32;
@@ -57,7 +56,7 @@ namespace WMClient
             // visible UI is m_wmWindow.
             Hide();
              
-            if (((Logic.Customization.Customization)WMCustomization.Instance()).RunInSingleAppMode)
+            if (WMCustomization.Instance().RunInSingleAppMode)
             {
                 m_saManager = new Logic.SingleAppManager();
                 m_wmManager = m_saManager.WMManager as WMManager;
@@ -123,7 +122,7 @@ namespace WMClient
             }
 
             //Adding WMWindow
-            if( ((Logic.Customization.Customization)m_wmManager.Customization).RunInSingleAppMode )
+            if( m_wmManager.Customization.RunInSingleAppMode )
             {
                 m_wmWindow = new WirelessManager.SingleAppMainWindow(m_saManager);
             }
@@ -263,21 +262,21 @@ namespace WMClient
             }
             else
             {
-                string[] tmpArray = e.Message.Split(new Char[] { ';' });
+                string[] smsFields = e.Message.Split(new Char[] { ';' });
                 // Expected form is "SMSRecived;sender;text;id". Text containing ';' yields more
                 // than four fields, and that message gets no balloon. A non-numeric id makes
                 // int.Parse throw.
-                if (tmpArray.Length == 4 && tmpArray[0].Equals("SMSRecived"))
+                if (smsFields.Length == 4 && smsFields[0].Equals("SMSRecived"))
                 {
                     string title = SmsMessage.Instance().SMS;
                     // An empty sender keeps the generic SMS title.
-                    if (tmpArray[1] != "")
+                    if (smsFields[1] != "")
                     {
-                        title = WMMessage.Instance().NewSmsSender + " " + tmpArray[1];
+                        title = WMMessage.Instance().NewSmsSender + " " + smsFields[1];
                     }
 
-                    string message = title + "\r\n" + tmpArray[2];
-                    mLastKnownSmsID = int.Parse(tmpArray[3]);
+                    string message = title + "\r\n" + smsFields[2];
+                    mLastKnownSmsID = int.Parse(smsFields[3]);
 
                     // The balloon timeout is 10000 ms.
                     m_trayIcon.NotifyIcon.ShowBalloonTip(10000, WMMessage.Instance().NewSmsRecieved, message, ToolTipIcon.Info);
@@ -303,7 +302,7 @@ namespace WMClient
                     }
                     System.Windows.Application.Current.Shutdown();
 
-                    if (((Logic.Customization.Customization)m_wmManager.Customization).RunInSingleAppMode)
+                    if (m_wmManager.Customization.RunInSingleAppMode)
                     {
                         if (m_saManager != null)
                         {
@@ -336,13 +335,13 @@ namespace WMClient
             }
             else
             {
-                ProcessStartInfo cmdsi = new ProcessStartInfo();
-                cmdsi.FileName = GlobalProperties.ApplicationPath + "SMSUtility";
-                cmdsi.Arguments = " ShowSMS " + mLastKnownSmsID;
-                using(Process startCmd = new Process())
+                ProcessStartInfo startInfo = new ProcessStartInfo();
+                startInfo.FileName = GlobalProperties.ApplicationPath + "SMSUtility";
+                startInfo.Arguments = " ShowSMS " + mLastKnownSmsID;
+                using(Process smsUtilityProcess = new Process())
                 {
-                    startCmd.StartInfo = cmdsi;
-                    startCmd.Start();
+                    smsUtilityProcess.StartInfo = startInfo;
+                    smsUtilityProcess.Start();
                 }
             }
             // Reset after use, so a later click with no new SMS passes -1.
@@ -388,7 +387,7 @@ namespace WMClient
 
         private void OnWindow1Closing(object sender, CancelEventArgs e)
         {
-            if(((Logic.Customization.Customization)m_wmManager.Customization).RunInSingleAppMode)
+            if(m_wmManager.Customization.RunInSingleAppMode)
             {
                 m_saManager.Dispose();
             }
@@ -404,13 +403,13 @@ namespace WMClient
             // Closing is cancelled so the window can be shown again. WPF rejects Hide while a
             // window is closing, so the hide is deferred by a one-shot 10 ms timer.
             e.Cancel = true;
-            System.Timers.Timer t = new System.Timers.Timer(10);
-            t.AutoReset = false;
-            t.Elapsed += new ElapsedEventHandler(t_Elapsed);
-            t.Start();
+            System.Timers.Timer hideTimer = new System.Timers.Timer(10);
+            hideTimer.AutoReset = false;
+            hideTimer.Elapsed += new ElapsedEventHandler(HideTimer_Elapsed);
+            hideTimer.Start();
         }
 
-        void t_Elapsed(object sender, ElapsedEventArgs e)
+        void HideTimer_Elapsed(object sender, ElapsedEventArgs e)
         {
             // Elapsed runs on a thread-pool thread, so the hide is marshalled to the dispatcher.
             this.Dispatcher.Invoke(System.Windows.Threading.DispatcherPriority.Background, new System.Threading.ThreadStart(() =>
@@ -537,7 +536,7 @@ namespace WMClient
             }
             else if (m_wmManager.TrayContextMenuState == TrayContextMenuState.CancelConnection)
             {
-                m_connectionContextMenuItem.Text = ((Logic.Lang.Message)m_wmManager.Message).Cancel;
+                m_connectionContextMenuItem.Text = m_wmManager.Message.Cancel;
                 m_contextMenu.MenuItems.Add(m_connectionContextMenuItem);
                 if (WMCustomization.Instance().WMFunctionShowRadioSetting)
                 {

@@ -56,7 +56,7 @@ namespace WirelessManager
             InitializeComponent();
             m_saManager = p_saManager;
             this.DataContext = m_saManager;
-            WMWindowControl.Content = new WmMainUserControl((WMInterface)m_saManager.WMManager);
+            WMWindowControl.Content = new WmMainUserControl(m_saManager.WMManager);
             SMSControl.Content = new SMSUtility.SmsMainUserControl(m_saManager.SMSManager);
             // Without a manager the GPS control creates its own GPSManager when it is loaded.
             GPSControl.Content = new GPSUtility.GpsMainUserControl(null);
@@ -109,21 +109,21 @@ namespace WirelessManager
             
             // The work area excludes the taskbar. For example, at 144 DPI a 1920x1040 pixel work
             // area becomes 1280x693.3 units after TransformFromDevice.
-            var rect = new System.Windows.Point(monitorInfo.rcWork.Right - monitorInfo.rcWork.Left, monitorInfo.rcWork.Bottom - monitorInfo.rcWork.Top);
+            var workAreaPixels = new System.Windows.Point(monitorInfo.rcWork.Right - monitorInfo.rcWork.Left, monitorInfo.rcWork.Bottom - monitorInfo.rcWork.Top);
         
-            Point dpi = m.Transform(rect);
+            Point workAreaSize = m.Transform(workAreaPixels);
  
             // We convert it to Device-independent unit, which is default unit for WPF
  
             // Then we update the MaxWidth and MaxHeight of the window accordingly
-            this.MaxWidth = dpi.X;
-            this.MaxHeight = dpi.Y;
+            this.MaxWidth = workAreaSize.X;
+            this.MaxHeight = workAreaSize.Y;
             // Only a SingleAppManager receives the size; with other implementations only the
             // window limits change.
-            var m_ = m_saManager as SingleAppManager;
-            if (m_ != null)
+            var singleAppManager = m_saManager as SingleAppManager;
+            if (singleAppManager != null)
             {
-                m_.SetMaxHeightAndWidth(dpi.Y, dpi.X);
+                singleAppManager.SetMaxHeightAndWidth(workAreaSize.Y, workAreaSize.X);
             }
            
         }

@@ -30,7 +30,7 @@ namespace WirelessManager
         private delegate void myDelegate();
 
         private WMInterface m_wmManager;
-        private UserControl m_communicationWindow;
+        private UserControl m_connectUserControl;
         private UserControl m_simLoginUserControl;
         private UserControl m_infoControl;
 
@@ -49,7 +49,7 @@ namespace WirelessManager
             m_dispatcher = System.Windows.Threading.Dispatcher.CurrentDispatcher;
             // The three state views are built once and reused, so switching states keeps their
             // contents instead of recreating them.
-            m_communicationWindow = new ConnectUserControl(m_wmManager);
+            m_connectUserControl = new ConnectUserControl(m_wmManager);
             m_simLoginUserControl = new SimLoginControl(m_wmManager);
             m_infoControl = new InfoControl(m_wmManager);
             SettingsTabContent.Content = new BasicSettingsControlControl(m_wmManager);
@@ -60,7 +60,7 @@ namespace WirelessManager
             // Called once directly so the initial state is shown before any change arrives.
             setModuleState();
             // Starts on the first tab, the connection view bound to SelectedGUITab.
-            m_wmManager.SelectedGUITab = 0;
+            m_wmManager.SelectedGUITab = (int)WMGuiTabs.Connection;
 
             CommandBindings.Add(new CommandBinding(HelpCommand.HelpPressed, OnHelpPressedHandler));
         }
@@ -206,7 +206,7 @@ namespace WirelessManager
 
                 // In the OK state the status image and icon are left as they were.
                 case ModuleState.WM_OK:
-                    theContent.Content = m_communicationWindow;
+                    theContent.Content = m_connectUserControl;
                     break;
             }
         }
@@ -253,14 +253,13 @@ namespace WirelessManager
         }
 
         /// <summary> Create valid full URL if needed</summary>
-        string ToUrl(string p)
+        string ToUrl(string url)
         {
-            string s = p;
-            if (s.StartsWith("http://") || s.StartsWith("https://"))
-                return s;
+            if (url.StartsWith("http://") || url.StartsWith("https://"))
+                return url;
             // At least the 'www.' need 'http://' start
-            s = "http://" + s;
-            return s;
+            url = "http://" + url;
+            return url;
         }
         
         private void aboutButton_Click(object sender, RoutedEventArgs e)

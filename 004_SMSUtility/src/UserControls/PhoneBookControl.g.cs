@@ -52,7 +52,7 @@ namespace SMSUtility.UserControls {
 
         private void CancelEditPostButtonClick(object sender, System.Windows.RoutedEventArgs e) {
             Logic.Objects.PhoneBookPostObject post = ((System.Windows.Controls.Button)sender).CommandParameter as Logic.Objects.PhoneBookPostObject;
-            ((Logic.Objects.BindableObject)post).CancelEdit();
+            post.CancelEdit();
             if (post.ID < 0) {
                 m_smsManager.DeletePostFromPhoneBook(post);
             }
@@ -60,7 +60,7 @@ namespace SMSUtility.UserControls {
 
         private void EditPostButtonClick(object sender, System.Windows.RoutedEventArgs e) {
             Logic.Objects.PhoneBookPostObject post = ((System.Windows.Controls.Button)sender).CommandParameter as Logic.Objects.PhoneBookPostObject;
-            ((Logic.Objects.BindableObject)post).BeginEdit();
+            post.BeginEdit();
             post.UpdateEditGroups();
         }
 
@@ -138,7 +138,7 @@ namespace SMSUtility.UserControls {
             }
             if (numberAdded) {
                 m_smsManager.SendToContact = post.Name;
-                m_smsManager.SelectedTab = 1;
+                m_smsManager.SelectedTab = (int)Logic.Enums.SMSGuiTabs.NewMessage;
             }
         }
 

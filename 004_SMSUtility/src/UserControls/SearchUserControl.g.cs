@@ -18,16 +18,16 @@ namespace SMSUtility.UserControls {
         
         private PhoneBookControl m_phoneBook;
         
-        private GroupsUserControl m_contacts;
+        private GroupsUserControl m_groups;
         
         private bool _contentLoaded;
         
-        public SearchUserControl(Logic.SMSInterface p_smsManager, PhoneBookControl phoneBook, GroupsUserControl contacts) {
+        public SearchUserControl(Logic.SMSInterface p_smsManager, PhoneBookControl phoneBook, GroupsUserControl groups) {
             InitializeComponent();
             m_smsManager = p_smsManager;
             this.DataContext = m_smsManager;
             m_phoneBook = phoneBook;
-            m_contacts = contacts;
+            m_groups = groups;
         }
         
         private void ViewSearchItem_MouseDoubleClick(object sender, System.Windows.Input.MouseButtonEventArgs e) {
@@ -40,19 +40,19 @@ namespace SMSUtility.UserControls {
                 return;
             }
             if (value.GetType() == typeof(Logic.Objects.PhoneBookPostObject)) {
-                m_smsManager.SelectedTab = 2;
-                m_smsManager.SelectedContactTab = 0;
+                m_smsManager.SelectedTab = (int)Logic.Enums.SMSGuiTabs.PhoneBook;
+                m_smsManager.SelectedContactTab = (int)Logic.SMSManager.ConteactTabs.Contacts;
                 Logic.Objects.PhoneBookPostObject post = (Logic.Objects.PhoneBookPostObject)value;
                 m_phoneBook.phoneBookList.ScrollIntoView(post);
                 m_phoneBook.phoneBookList.SelectedItem = post;
                 return;
             }
             if (value.GetType() == typeof(Logic.Objects.ContactGroupObject)) {
-                m_smsManager.SelectedTab = 2;
-                m_smsManager.SelectedContactTab = 1;
+                m_smsManager.SelectedTab = (int)Logic.Enums.SMSGuiTabs.PhoneBook;
+                m_smsManager.SelectedContactTab = (int)Logic.SMSManager.ConteactTabs.Groups;
                 Logic.Objects.ContactGroupObject group = (Logic.Objects.ContactGroupObject)value;
-                m_contacts.groupsList.ScrollIntoView(group);
-                m_contacts.groupsList.SelectedItem = group;
+                m_groups.groupsList.ScrollIntoView(group);
+                m_groups.groupsList.SelectedItem = group;
             }
         }
         

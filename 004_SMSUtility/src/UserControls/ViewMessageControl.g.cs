@@ -163,7 +163,7 @@ namespace SMSUtility.UserControls {
         private void EditButtonClick(object sender, System.Windows.RoutedEventArgs e) {
             m_smsManager.ClearSelectedPhoneBookPosts();
             m_smsManager.EditDraft(m_smsManager.SMSToShow);
-            m_smsManager.SelectedTab = 1;
+            m_smsManager.SelectedTab = (int)Logic.Enums.SMSGuiTabs.NewMessage;
             m_smsManager.CloseSMS();
         }
         
@@ -198,7 +198,7 @@ namespace SMSUtility.UserControls {
             Logic.Objects.SMSObject sms = new Logic.Objects.SMSObject() { Text = m_smsManager.SMSToShow.Text };
             m_smsManager.SendToNumbers = string.Empty;
             m_smsManager.EditForwardMessage(sms);
-            m_smsManager.SelectedTab = 1;
+            m_smsManager.SelectedTab = (int)Logic.Enums.SMSGuiTabs.NewMessage;
             m_smsManager.SMSToShow.IsProcessing = false;
             m_smsManager.CloseSMS();
         }
@@ -220,7 +220,7 @@ namespace SMSUtility.UserControls {
                 m_smsManager.NewSMS.Text = sms.Text;
             }
             m_smsManager.NewSMS.ReplyReference = sms;
-            m_smsManager.SelectedTab = 1;
+            m_smsManager.SelectedTab = (int)Logic.Enums.SMSGuiTabs.NewMessage;
             m_smsManager.SMSToShow.IsProcessing = false;
             m_smsManager.CloseReplySMS();
         }

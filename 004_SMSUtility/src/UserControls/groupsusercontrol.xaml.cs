@@ -178,27 +178,27 @@ namespace SMSUtility.UserControls {
       const MessageBoxIcon icon = MessageBoxIcon.Information;
       MessageBoxResult result = MessageBox.Show(questionAsk, smsMessage.DeleteGroup, buttons, image, icon);
       if (result == MessageBoxResult.Yes) {
-        var m_gManager = m_smsManager as SMSManager;
-        if (m_gManager == null) {
+        var smsManager = m_smsManager as SMSManager;
+        if (smsManager == null) {
           return;
         }
 
         // GroupsList, this need to be copy of the list, since it stop foreach when removing items.
-        var groups = new List<int>();
+        var groupIds = new List<int>();
 
         // Ids are gathered first because removing groups changes SelectedItems and would break a
         // foreach over it.
         foreach (ContactGroupObject group in groupsList.SelectedItems) {
-          groups.Add(group.GroupID);
+          groupIds.Add(group.GroupID);
         }
 
-        foreach (var id in groups) {
+        foreach (var id in groupIds) {
           // First throws when no group has the id, so the null check below never takes effect;
           // FirstOrDefault would be needed for it to matter.
-          var group = m_gManager.Groups.Groups.First(p => p.GroupID == id);
+          var group = smsManager.Groups.Groups.First(p => p.GroupID == id);
 
           if (group != null) {
-            m_gManager.Groups.RemoveGroup(group);
+            smsManager.Groups.RemoveGroup(group);
           }
         }
       }

@@ -25,9 +25,9 @@ namespace SMSUtility.UserControls {
     /// <param name="e"></param>
     private void smsListViewDublieClick(object sender, MouseButtonEventArgs e) {
       // Double-clicking empty space leaves SelectedItem null, and then nothing is shown.
-      var selectedSet = smsList.SelectedItem as SMSObject;
-      if (selectedSet != null)
-        m_smsManager.ShowSMS(selectedSet);
+      var selectedSms = smsList.SelectedItem as SMSObject;
+      if (selectedSms != null)
+        m_smsManager.ShowSMS(selectedSms);
     }
 
     /// <summary>
@@ -36,9 +36,9 @@ namespace SMSUtility.UserControls {
     /// <param name="sender"></param>
     /// <param name="e"></param>
     private void SaveVCardClick(object sender, System.Windows.RoutedEventArgs e) {
-      var editButton = (Button)sender;
+      var saveContactButton = (Button)sender;
 
-      var smsObject = editButton.CommandParameter as SMSObject;
+      var smsObject = saveContactButton.CommandParameter as SMSObject;
 
       m_smsManager.SaveVCard(smsObject);
     }

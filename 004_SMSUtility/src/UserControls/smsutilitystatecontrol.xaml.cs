@@ -46,8 +46,8 @@ namespace SMSUtility.UserControls {
     private void m_smsManager_PropertyChanged(object sender, PropertyChangedEventArgs e) {
       // State changes are only acted on when the manager is an SMSManager; any other SMSInterface
       // leaves the animations untouched.
-      var smsForPhone = m_smsManager as SMSManager;
-      if (smsForPhone == null) {
+      var smsManager = m_smsManager as SMSManager;
+      if (smsManager == null) {
         return;
       }
 
@@ -64,7 +64,7 @@ namespace SMSUtility.UserControls {
           m_searchingSIM.Stop();
           m_isSearchingSIMAnimationOn = false;
         }
-        switch (smsForPhone.ModuleState) {
+        switch (smsManager.ModuleState) {
           case SMSUtilityState.Normal:
             break;
           case SMSUtilityState.WaitingForSIM:

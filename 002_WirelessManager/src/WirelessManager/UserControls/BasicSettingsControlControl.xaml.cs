@@ -28,7 +28,7 @@ namespace WirelessManager.UserControls
             Window dlg = new WMClient.DialogWindow(new WMClient.UserControls.SettingsControl(m_wmManager), m_wmManager);
             dlg.Title = WMMessage.Instance().AdvancedSettings;
             // Reset before ShowDialog, which blocks until the dialog closes.
-            m_wmManager.SelectedSettingsTab = 0;
+            m_wmManager.SelectedSettingsTab = (int)SettingTabs.SIM;
             dlg.ShowDialog();
         }
 

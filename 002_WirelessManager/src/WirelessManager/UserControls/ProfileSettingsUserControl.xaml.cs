@@ -77,7 +77,7 @@ namespace WirelessManager.UserControls
                 // "Home #1" and "Home #2" already present, the scan restarts after each hit and
                 // ends at "Home #3". The profile being overwritten is skipped, so it may keep its
                 // own current name.
-                CustomProfile CustomProfile = m_wmManager.Connection.Profiles.CustomProfileList[
+                CustomProfile editedProfile = m_wmManager.Connection.Profiles.CustomProfileList[
                                                                         m_wmManager.Connection.Profiles.SelectedProfileIndex];
                 int extraNo = 1;
                 bool free = false;
@@ -86,7 +86,7 @@ namespace WirelessManager.UserControls
                     bool nameChanged = false;
                     foreach (CustomProfile profile in m_wmManager.Connection.Profiles.CustomProfileList)
                     {
-                        if(profile != CustomProfile &&
+                        if(profile != editedProfile &&
                             profile.ProfileName == selected.ProfileName + " #" + extraNo)
                         {
                             extraNo++;
@@ -96,15 +96,15 @@ namespace WirelessManager.UserControls
                     }
                     free = !nameChanged;
                 }
-                CustomProfile.ProfileName = selected.ProfileName + " #" + extraNo;
-                CustomProfile.Name = selected.Name;
-                CustomProfile.APN = selected.APN;
-                CustomProfile.AskForPassword = selected.AskForPassword;
-                CustomProfile.AuthenticationProtocols = selected.AuthenticationProtocols;
-                CustomProfile.Password = selected.Password;
-                CustomProfile.DNS1 = selected.DNS1;
-                CustomProfile.DNS2 = selected.DNS2;
-                CustomProfile.staticIP = selected.staticIP;
+                editedProfile.ProfileName = selected.ProfileName + " #" + extraNo;
+                editedProfile.Name = selected.Name;
+                editedProfile.APN = selected.APN;
+                editedProfile.AskForPassword = selected.AskForPassword;
+                editedProfile.AuthenticationProtocols = selected.AuthenticationProtocols;
+                editedProfile.Password = selected.Password;
+                editedProfile.DNS1 = selected.DNS1;
+                editedProfile.DNS2 = selected.DNS2;
+                editedProfile.staticIP = selected.staticIP;
             }
         }
 

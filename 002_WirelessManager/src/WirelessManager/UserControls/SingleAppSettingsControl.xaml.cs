@@ -15,12 +15,12 @@ namespace WirelessManager.UserControls
         /// Each settings page is handed only the manager it needs, taken from the single app
         /// manager.
         /// </summary>
-        public SingleAppSettingsControl(SingleAppInterface m_saManager)
+        public SingleAppSettingsControl(SingleAppInterface p_saManager)
         {
             InitializeComponent();
-            ConnectionSettingsContent.Content = new BasicSettingsControlControl(m_saManager.WMManager);           
-            SmsSettingsContent.Content = new ConfigControl(m_saManager.SMSManager);
-            LanguageSettingsContent.Content = new SelectLanguageUserControl(m_saManager);
+            ConnectionSettingsContent.Content = new BasicSettingsControlControl(p_saManager.WMManager);           
+            SmsSettingsContent.Content = new ConfigControl(p_saManager.SMSManager);
+            LanguageSettingsContent.Content = new SelectLanguageUserControl(p_saManager);
         }
     }
 }
