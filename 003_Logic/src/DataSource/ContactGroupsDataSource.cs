@@ -199,7 +199,6 @@ namespace Logic.DataSource
                 
                 // A failed save is logged and the caller receives an empty group, as when the file
                 // cannot be read.
-                bool success = true;
                 try
                 {
                     xGroups.Save(GROUPS_FILE_NAME);
@@ -207,13 +206,9 @@ namespace Logic.DataSource
                 catch (Exception e)
                 {
                     Calvalin.SOLDAFEN.Debug.SoldafenDbg.Logg(Calvalin.SOLDAFEN.Debug.Severity.ERROR, Calvalin.SOLDAFEN.Debug.Block.SOLDAFEN_IO, "ContactGroupsDataSource.UpdateGroup", e.Message);
-                    success = false;
                     return new ContactGroupObject();
                 }
-                if (success)
-                {
-                    Calvalin.SOLDAFEN.Debug.SoldafenDbg.Logg(Calvalin.SOLDAFEN.Debug.Severity.INFORM, Calvalin.SOLDAFEN.Debug.Block.SOLDAFEN_IO, "ContactGroupsDataSource.UpdateGroup", "Update Group");
-                }
+                Calvalin.SOLDAFEN.Debug.SoldafenDbg.Logg(Calvalin.SOLDAFEN.Debug.Severity.INFORM, Calvalin.SOLDAFEN.Debug.Block.SOLDAFEN_IO, "ContactGroupsDataSource.UpdateGroup", "Update Group");
             }
             return p_group;
         }
