@@ -168,6 +168,27 @@ namespace Logic.Tests
             Assert.DoesNotContain(GpsIntervalState.FixInterval1, configuration.Intervals.Values);
         }
 
+        /// <summary>
+        /// Choosing assisted (MSA) raises the interval 1 to 2; cancelling the assisted settings, or
+        /// leaving the settings tab, gives back the applied 1 that the file and device still hold.
+        /// </summary>
+        [Fact]
+        public void CancelledAssistedModeKeepsTheAppliedFixInterval()
+        {
+            GpsConfigObject configuration = InitConfiguration(Support(true, false, false), GPSMode.GPS_MODE_STANDALONE, 1);
+
+            configuration.IsStandaloneSelected = false;
+            configuration.RejectPopUpSettings();
+            Assert.Equal(GpsIntervalState.FixInterval1, configuration.GuiFixInterval);
+            Assert.Equal(1, configuration.GpsFixInterval);
+            Assert.False(configuration.HasGuiFixIntervalChanged);
+
+            configuration.IsStandaloneSelected = false;
+            configuration.RejectAllChanges();
+            Assert.Equal(GpsIntervalState.FixInterval1, configuration.GuiFixInterval);
+            Assert.Equal(1, configuration.GpsFixInterval);
+        }
+
         [Theory]
         [InlineData(true, 0)]
         [InlineData(false, 1)]

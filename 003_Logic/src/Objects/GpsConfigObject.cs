@@ -45,6 +45,11 @@ namespace Logic.Objects
         private Dictionary<string, Object> m_startUpTabDefaultValues;
         private GpsIntervalState m_GuiFixInterval;
         private int m_gpsFixInterval;
+        /// <summary>
+        /// The interval last read or applied. Raising the interval to 2 for MSA moves the saved
+        /// value and GpsFixInterval ahead of it until the mode is applied or rejected.
+        /// </summary>
+        private int m_appliedFixInterval;
 
         /// <summary>
         /// Built lazily by Intervals and reset to null whenever the mode choice changes.
@@ -190,7 +195,8 @@ namespace Logic.Objects
                 }
                 // MSA mode does not offer the 1-second interval, so a pending interval of 1 is
                 // raised to 2. The saved value is raised as well, so the interval tab does not
-                // then report an unapplied change that the user never made.
+                // then report an unapplied change that the user never made; rejecting the mode
+                // gives back the applied interval.
                 if (SelectedGpsMode == GPSMode.GPS_MODE_MSA && GuiFixInterval == GpsIntervalState.FixInterval1)
                 {
                     GuiFixInterval = GpsIntervalState.FixInterval2;
@@ -585,6 +591,7 @@ namespace Logic.Objects
                 m_fixIntervalTabSavedValues.Add("GpsFixInterval", GpsFixInterval);
                 m_startUpTabSavedValues.Add("IsAutoSensingEnabled", IsAutoSensingEnabled);
                 m_startUpTabSavedValues.Add("StartGpsAtStartup", StartGpsAtStartup);
+                m_appliedFixInterval = GpsFixInterval;
             }
 
             // The stored int and GpsIntervalState convert by cast in both directions, so the
@@ -852,6 +859,7 @@ namespace Logic.Objects
         private void AcceptFixIntervalTabSettings()
         {
             m_fixIntervalTabSavedValues["GpsFixInterval"] = GpsFixInterval;
+            m_appliedFixInterval = GpsFixInterval;
             SoldafenDbg.Logg(Severity.INFO, Block.GPS, "GpsConfigObject.AcceptFixIntervalTabSettings", "Saved value: GpsFixInterval" + (GpsIntervalState)GpsFixInterval);
             OnPropertyChanged("HasGuiFixIntervalChanged");
             OnPropertyChanged("AreFixIntervalTabSettingsDefault");
@@ -876,6 +884,7 @@ namespace Logic.Objects
         /// </summary>
         private void RejectModeTabSettings()
         {
+            RejectRaisedFixInterval();
             // SUPL is restored before standalone, for the same ordering reason as in
             // ReadConfiguration.
             SelectedGpsMode = (GPSMode)m_modeTabSavedValues["SelectedGpsMode"];
@@ -897,6 +906,19 @@ namespace Logic.Objects
         }
 
         /// <summary>
+        /// An interval raised to 2 for MSA was never applied, so it goes back with the mode.
+        /// </summary>
+        private void RejectRaisedFixInterval()
+        {
+            if ((int)m_fixIntervalTabSavedValues["GpsFixInterval"] != m_appliedFixInterval)
+            {
+                GuiFixInterval = (GpsIntervalState)m_appliedFixInterval;
+                m_fixIntervalTabSavedValues["GpsFixInterval"] = m_appliedFixInterval;
+                GpsFixInterval = m_appliedFixInterval;
+            }
+        }
+
+        /// <summary>
         /// Cancel unsaved settings in the Start Up Tab of the GpsConfigWindow.
         /// </summary>
         private void RejectStartUpTabSettings()
@@ -913,6 +935,7 @@ namespace Logic.Objects
         /// </summary>
         public void RejectPopUpSettings()
         {
+            RejectRaisedFixInterval();
             SelectedGpsMode = (GPSMode)m_modeTabSavedValues["SelectedGpsMode"];
             IsSuplSelected = (SelectedGpsMode == GPSMode.GPS_MODE_MSA);
             IsStandaloneSelected = (SelectedGpsMode == GPSMode.GPS_MODE_STANDALONE);
