@@ -461,13 +461,13 @@ namespace Logic.Objects
         internal static string StripNbr(string p_number)
         {
             //Remove 00 from numbers
-            if (p_number.Substring(0, 2).Equals("00"))
+            if (p_number.StartsWith("00"))
             {
                 p_number = p_number.Substring(2);
             }
 
             //Remove 0 from start of number and remove + from number
-            if (p_number.Substring(0, 1).Equals("0") || p_number.Substring(0, 1).Equals("+"))
+            if (p_number.StartsWith("0") || p_number.StartsWith("+"))
             {
                 p_number = p_number.Substring(1);
             }
@@ -477,7 +477,8 @@ namespace Logic.Objects
         /// <summary>
         /// Narrows candidates by comparing one more trailing digit each round, starting after the
         /// configured count. A candidate is returned at once when either stripped number is shorter
-        /// than the configured count or too short for the current digit count.
+        /// than the configured count or too short for the current digit count, and the first of the
+        /// last round's candidates when one more digit would rule out them all.
         /// </summary>
         internal static PhoneBookPostObject BestMatch(string nbr1, Dictionary<string, PhoneBookPostObject> possibleMatches)
         {
@@ -517,6 +518,11 @@ namespace Logic.Objects
                     }
                 }
 
+                if (toBeRemoved.Count == possibleMatches.Count)
+                {
+                    break;
+                }
+
                 // Removal is deferred because the dictionary cannot be changed while it is being
                 // enumerated.
                 foreach (string s in toBeRemoved)
@@ -526,7 +532,7 @@ namespace Logic.Objects
                 toBeRemoved.Clear();
             }
 
-            // Only reached when all candidates were removed, so this always falls through to null.
+            // The candidates left matched on the most trailing digits.
             foreach (KeyValuePair<string, PhoneBookPostObject> post in possibleMatches)
             {
                 return post.Value;
