@@ -655,7 +655,7 @@ namespace Logic.Objects
                 // An existing profile with the same name is selected instead of being added again.
                 if (CustomProfileExist(cp.ProfileName)) //Check existance of the profile
                 {
-                    cp = CustomProfileList.First(p => p.ProfileName.Equals(cp.ProfileName));
+                    cp = CustomProfileList.First(p => p.ProfileName.Trim().Equals(cp.ProfileName.Trim()));
                     SelectedProfileIndex = ManualSelectedProfileIndex = CustomProfileList.IndexOf(cp);
                 }
                 else
